@@ -1,0 +1,34 @@
+using UnityEngine;
+
+public class CoinShopScript : MonoBehaviour
+{
+
+    bool _displayed = false;
+
+    public void OnEnable()
+    {
+        _displayed = true;
+    }
+
+    public void OnDisable()
+    {
+        _displayed = false;
+    }
+
+    // Update is called once per frame
+    void Update()
+    {
+        // The flag limits the back key to while the shop is showing, and is cleared before closing
+        // so a repeat press in the same frame does nothing.
+        if (_displayed && Input.GetKeyUp(KeyCode.Escape))
+        {
+            _displayed = false;
+            GameManager.Instance.CloseCoinShop();       
+        }
+    }
+
+    public void Close()
+    {
+        GameManager.Instance.CloseCoinShop();
+    }
+}
