@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Newtonsoft.Json;
-using Debug = UnityEngine.Debug;
 
 /// <summary>
 /// One achievement definition: it completes when the counter named by Signal reaches Goal. Only

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
-using Debug = UnityEngine.Debug;
 
 /// <summary>
 /// Holds the achievement definitions loaded from the "Achievements" resource and hands them out by

@@ -1,7 +1,6 @@
 using UnityEngine;
 using GoogleMobileAds.Api;
 using System;
-using Debug = UnityEngine.Debug;
 
 using System.Collections.Generic;
 
@@ -217,7 +216,7 @@ public class AdsMediationManager : MonoBehaviour
         _videoCB = callback;
         // The video is shown only once the black screen is up, in BlackScreenEnabledForVideo.
         HyperCubeCanvas.Instance.EnableBlackScreen(BlackScreenEnabledForVideo);
-        SoundsManager.Instance.FadeOffMasterVolume();
+        SoundManager.instance.FadeOffMasterVolume();
     }
 
     private void BlackScreenEnabledForVideo(object param)
@@ -244,7 +243,7 @@ public class AdsMediationManager : MonoBehaviour
     private void TriggerVideoCallback()
     {
         HyperCubeCanvas.Instance.DisableBlackScreen();
-        SoundsManager.Instance.FadeOnMasterVolume();
+        SoundManager.instance.FadeOnMasterVolume();
 
         if (_videoCB != null)
         {
@@ -378,7 +377,7 @@ public class AdsMediationManager : MonoBehaviour
         _interstitialCB = callback;
         _currentInterstitialPlacementId = placementId;
         HyperCubeCanvas.Instance.EnableBlackScreen(BlackScreenEnabledForInterstitial);
-        SoundsManager.Instance.FadeOffMasterVolume();
+        SoundManager.instance.FadeOffMasterVolume();
     }
 
     private void BlackScreenEnabledForInterstitial(object param)
@@ -399,7 +398,7 @@ public class AdsMediationManager : MonoBehaviour
     private void TriggerInterstitialCallback()
     {
         HyperCubeCanvas.Instance.DisableBlackScreen();
-        SoundsManager.Instance.FadeOnMasterVolume();
+        SoundManager.instance.FadeOnMasterVolume();
 
         if (_interstitialCB != null)
         {

@@ -38,7 +38,7 @@ public class ButtonBehaviour : MonoBehaviour, IPointerDownHandler, IPointerUpHan
             return;
         if (PlayClickSound)
         {
-            SoundsManager.Instance.PlayClicSound();
+            SoundManager.instance.PlayClicSound();
         }
         if (AnimatedPressed)
         {

@@ -142,7 +142,7 @@ public class GameViewScript : MonoBehaviour
         DisableInteractions();
         HidePauseButton();
 
-        AnalyticsManager.Instance.TrackDesign("FinishGame");
+        AnalyticsManager.Instance.TrackDesign("FinishGame", null);
 
         GameManager.Instance.ShowScoreCard();
 

@@ -30,7 +30,7 @@ public class HTTPDownloader : IDisposable
 
     private void DownloadFileAsync(string url, string outPutFilePath)
     {
-        FrameRateController.Instance.DeclareActivity();
+        FrameRateController.Instance.DeclareActivity(1f);
 
         _downloadRequest = new UnityWebRequest(url);
 

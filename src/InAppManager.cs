@@ -268,7 +268,7 @@ public class InAppManager : MonoBehaviour {
 
 	//Result of the server callback to validate an IAP
 	private void PurchaseValidationCallback(object response, RequestResultType status, string error) {
-		if (status != RequestResultType.E_SUCCESS) {
+		if (status != RequestResultType.Success) {
 			UnityEngine.Debug.LogError("Purchase validation request ended with an error :: " + error);
 			FailPurchaseProcess();
 		}
@@ -455,7 +455,7 @@ public class InAppManager : MonoBehaviour {
 			while (offerToRestore == null && _nonConsumableOffersToValidate.Count != 0) {
 				productToRestore = _nonConsumableOffersToValidate.Pop();
 				if (productToRestore != null) {
-					offerToRestore = OfferManager.Instance.GetOfferById(productToRestore.definition.id);
+					offerToRestore = LocalRegistryManager.GetLocalRegistry().GetOfferById(productToRestore.definition.id);
 				}
 			}
 
@@ -480,7 +480,7 @@ public class InAppManager : MonoBehaviour {
 	//Result of the server callback to validate an IAP
 	private void RestoreValidationCallback(object response, RequestResultType status, string error) {
 		// The product was already popped, so a failed request skips it rather than retrying.
-		if (status != RequestResultType.E_SUCCESS) {
+		if (status != RequestResultType.Success) {
 			UnityEngine.Debug.LogError("Purchase restore validation request ended with an error :: " + error);
 			RestoreNonConsumablesProcess();
 		}
@@ -501,7 +501,7 @@ public class InAppManager : MonoBehaviour {
 			//read data from backend.
 			Product product = UnityInAppProxy.Instance.GetPurchaseByTransactionID(result.TransactionId);
 			if (product != null && result.purchaseIsValid) {
-				Offer offerToRestore = OfferManager.Instance.GetOfferById(product.definition.id);
+				Offer offerToRestore = LocalRegistryManager.GetLocalRegistry().GetOfferById(product.definition.id);
 				if (_restorePurchasesCB != null) {
 					_restorePurchasesCB(offerToRestore);
 				}

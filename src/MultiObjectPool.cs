@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using Debug = UnityEngine.Debug;
 
 /// <summary>
 /// Generic pooling system, can be used for any type of object containing a Gameobject

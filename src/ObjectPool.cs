@@ -3,7 +3,6 @@ using System.Collections;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Debug = UnityEngine.Debug;
 
 /// <summary>
 /// Generic pooling system, can be used for any type of object containing a Gameobject
