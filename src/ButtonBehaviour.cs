@@ -9,10 +9,7 @@ public class ButtonBehaviour : MonoBehaviour, IPointerDownHandler, IPointerUpHan
     public Material DisabledMaterial;
     public bool PlayClickSound = true;
     public bool AnimatedPressed = true;
-    /// <summary>
-    /// Only the x and y of the press scale are set, so z is 0 unless changed in the inspector.
-    /// </summary>
-    public Vector3 ScaleOnClick = new Vector2(0.95f, 0.95f);
+    public Vector3 ScaleOnClick = new Vector3(0.95f, 0.95f, 1f);
     public Button TargetBtn;
     public GameObject TargetGO;
     public Text ButtonText;
@@ -79,9 +76,8 @@ public class ButtonBehaviour : MonoBehaviour, IPointerDownHandler, IPointerUpHan
                     color.a = value ? 1f : 0.5f;
                     ButtonText.color = color;
                 }
-                // Applies to this object's whole hierarchy, not TargetGO, and ignores
-                // AllowGreying, so child images are greyed even when greying is off.
-                ChangeMaterial(transform, value ? null : DisabledMaterial);
+                if (AllowGreying)
+                    ChangeMaterial(TargetGO.transform, value ? null : DisabledMaterial);
 
             }
         }

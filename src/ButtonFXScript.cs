@@ -16,7 +16,7 @@ public class ButtonFXScript : MonoBehaviour, IPointerDownHandler, IPointerUpHand
     /// </summary>
     [Tooltip("Only if ScaleDown is selected")]
     [SerializeField]
-    private Vector3 _scaleOnClick = new Vector2(0.95f, 0.95f);
+    private Vector3 _scaleOnClick = new Vector3(0.95f, 0.95f, 1f);
 
     #endregion Public Variables
 

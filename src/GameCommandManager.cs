@@ -154,6 +154,7 @@ public class HyperCubeServerManager{
 	}
 
 	public void SaveGameToBackend(CallbackInvoker.EventCallback saveCallback = null) {
+		_backendCallback = saveCallback;
 		var gameSave = HyperCubeSaveManager.Instance.GameSaveContainer;
 		gameSave.NotifId = NativeFeaturesManager.Instance.GetNotificationToken();
 		gameSave.LanguageCode = LocalizationManager.Instance.LanguageCodeSuffix; 

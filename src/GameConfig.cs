@@ -28,7 +28,7 @@ public class GameConfig : HCBaseConfigData
     public int PeriodicRewardValue { get
         {
             //Random value
-            int rewardValue = UnityEngine.Random.Range(MinRatingForReview, MaxPeriodicRewardValue + 1);
+            int rewardValue = UnityEngine.Random.Range(MinPeriodicRewardValue, MaxPeriodicRewardValue + 1);
 
             //round up to the next step
             rewardValue = ((rewardValue / StepPeriodicRewardValue) + 1) * StepPeriodicRewardValue;

@@ -62,6 +62,7 @@ public class HyperCubeCanvas : MonoBehaviour
 
 	private Texture2D _crossPromoTexture;
 	private string _crossPromoUrl;
+	private string _crossPromoImageUrl;
 	private HyperCubePlatform.AdDisplayCallback _crossPromoCallback;
 
 	private HyperCubePlatform.RewardedVideoCallback _ratingCallback;
@@ -129,12 +130,12 @@ public class HyperCubeCanvas : MonoBehaviour
 			return;
 		}
 
-		// linkUrl is the only value stored, so the image URL is compared with the last link URL.
-		// The check matches only when imageUrl, the stored URL and linkUrl are all equal;
+		// The texture is kept while both the image URL and the link URL are unchanged;
 		// otherwise the texture is cleared and the image is requested again.
-		if(imageUrl != _crossPromoUrl || _crossPromoUrl != linkUrl)
+		if(imageUrl != _crossPromoImageUrl || _crossPromoUrl != linkUrl)
 		{
 			_crossPromoUrl = linkUrl;
+			_crossPromoImageUrl = imageUrl;
 			_crossPromoTexture = null;
 			_crossPromoCallback = null;
 

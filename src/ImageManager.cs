@@ -138,8 +138,7 @@ public class ImageManager {
 	}
 
 	public void DumpContent() {
-		List<LoadedImage> dumpList = new List<LoadedImage>();
-		dumpList = _loadedImagesLRU;
+		List<LoadedImage> dumpList = new List<LoadedImage>(_loadedImagesLRU);
 		SortLoadedImages sortClas = new SortLoadedImages();
 
 		dumpList.Sort(sortClas);

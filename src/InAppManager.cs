@@ -63,9 +63,9 @@ public class InAppManager : MonoBehaviour {
 	//Initialize this manager 
 	public void Initialize(List<Offer> offers, CallbackInvoker.EventCallback initCallback) {
 		UnityEngine.Debug.Log("Initializing Inapp Manager");
-		// With no offers the callback receives null rather than a bool.
+		// With no offers the callback receives false.
 		if (offers == null || offers.Count == 0) {
-			initCallback(null);
+			initCallback(false);
 			UnityEngine.Debug.LogWarning("No offers to initialize Store");
 			Reset();
 			return;

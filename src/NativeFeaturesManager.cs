@@ -154,8 +154,8 @@ public class NativeFeaturesManager
 		// GetLanguageCode maps a Java null to "en", so ToLower below never sees null.
 		languageCode = AndroidNativeProxy.Instance.GetLanguageCode();
         
-		// Any code that contains "in" anywhere after lower-casing becomes "id".
-		if (languageCode.ToLower().Contains("in"))
+		// "in" is the old code for Indonesian, so a code starting with it becomes "id".
+		if (languageCode.ToLower().StartsWith("in"))
         {
             languageCode = "id";
         }

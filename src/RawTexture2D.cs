@@ -14,8 +14,7 @@ public class RawTexture2D : Texture
 
     private void DecodeData()
     {
-        // Work is only redone when the data or size changes. The previous values are never updated
-        // here, so the check passes on every call.
+        // Work is only redone when the data or size changes.
         if (_prevImageData != RawImageData || _prevWidth != ImageDataWidth || _prevHeight != ImageDataHeight)
         {
             if (RawImageData != null)
@@ -34,17 +33,29 @@ public class RawTexture2D : Texture
                 // you may need to try multiple image format loading
                 _tex.LoadImage(RawImageData.bytes);
             }
+            _prevImageData = RawImageData;
+            _prevWidth = ImageDataWidth;
+            _prevHeight = ImageDataHeight;
+        }
+    }
+
+    private Texture2D Tex
+    {
+        get
+        {
+            DecodeData();
+            return _tex;
         }
     }
 
     /// <summary>
-    /// These accessors read the decoded texture and fail until DecodeData has created it.
+    /// These accessors read the texture, decoded from the raw data on first use and whenever it changes.
     /// </summary>
     public int anisoLevel
     {
         get
         {
-            return _tex.anisoLevel;
+            return Tex.anisoLevel;
         }
     }
 
@@ -52,7 +63,7 @@ public class RawTexture2D : Texture
     {
         get
         {
-            return _tex.filterMode;
+            return Tex.filterMode;
         }
     }
 
@@ -60,7 +71,7 @@ public class RawTexture2D : Texture
     {
         get
         {
-            return _tex.mipMapBias;
+            return Tex.mipMapBias;
         }
     }
 
@@ -68,7 +79,7 @@ public class RawTexture2D : Texture
     {
         get
         {
-            return _tex.wrapMode;
+            return Tex.wrapMode;
         }
     }
 
@@ -76,12 +87,12 @@ public class RawTexture2D : Texture
     {
         get
         {
-            return _tex.dimension;
+            return Tex.dimension;
         }
 
         set
         {
-            _tex.dimension = value;
+            Tex.dimension = value;
         }
     }
 
@@ -89,12 +100,12 @@ public class RawTexture2D : Texture
     {
         get
         {
-            return _tex.height;
+            return Tex.height;
         }
 
         set
         {
-            _tex.height = value;
+            Tex.height = value;
         }
     }
 
@@ -102,17 +113,17 @@ public class RawTexture2D : Texture
     {
         get
         {
-            return _tex.width;
+            return Tex.width;
         }
 
         set
         {
-            _tex.width = value;
+            Tex.width = value;
         }
     }
 
     public System.IntPtr GetNativeTexturePtr()
     {
-        return _tex.GetNativeTexturePtr();
+        return Tex.GetNativeTexturePtr();
     }
 }

@@ -233,7 +233,7 @@ namespace Galrolin
                     {
                         // The word points at the node holding this letter, counted in chunks of
                         // five letters from the node about to be allocated.
-                        _words[_numWords].SetScoreAndIndex(score, nodeAllocIdx + letterValue / 5);
+                        _words[_numWords].SetScoreAndIndex(score, nodeAllocIdx + letterIdx / 5);
                         _numWords++;
                     }
                     letterIdx++;
@@ -421,16 +421,13 @@ namespace Galrolin
             // result in lb2.
             while (lb2 < ub2)
             {
-                int mid = (lb2 + ub2) / 2;
+                int mid = (lb2 + ub2 + 1) / 2;
                 if (_words[mid].score > higherScore)
                 {
                     ub2 = mid - 1;
                 }
                 else
                 {
-                    if (lb2 == mid)
-                        ub2--;
-
                     lb2 = mid;
                 }
             }
