@@ -34,6 +34,13 @@ public class HomeMenuController : MonoBehaviour
     }
     static HyperCubePlatform.AdDisplayCallback jd;
 
+    public void GoToCatGatcha()
+    {
+        GameManager.Instance.CharacterSelect.gameObject.SetActive(false);
+        gameObject.SetActive(false);
+        GameManager.Instance.Gacha.gameObject.SetActive(true);
+    }
+
 
     bool _firstTime = true;
     void OnEnable()

@@ -559,6 +559,24 @@ public class SoundManager
     }
 
     /// <summary>
+    /// Silences the music while an ad plays; FadeOnMasterVolume brings it back.
+    /// </summary>
+    public void FadeOffMasterVolume()
+    {
+        FadeMusicVolumeControl(0f, 0.3f);
+    }
+
+    public void FadeOnMasterVolume()
+    {
+        FadeMusicVolumeControl(1f, 0.3f);
+    }
+
+    public void PlayClicSound()
+    {
+        PlaySound("Sound/SoundFX/button_click");
+    }
+
+    /// <summary>
     /// Target is a fraction of MAXIMUM_FREQUENCY; reaching 0.99 or above turns the filter off.
     /// </summary>
     public void FadeMusicLowPass(float limit, float fadeTime)

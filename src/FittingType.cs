@@ -1,0 +1,6 @@
+public enum FittingType
+{
+    FitWidth,
+    FitHeight,
+    FitWidthThenHeight
+}

@@ -1,0 +1,6 @@
+public enum ProgressionEventState
+{
+    Started,
+    Completed,
+    Failed
+}

@@ -1,0 +1,8 @@
+namespace RenleRa.Json.Examples
+{
+	public enum JNObjectType
+	{
+		BaseClass,
+		SubClass
+	}
+}

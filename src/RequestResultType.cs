@@ -1,0 +1,6 @@
+public enum RequestResultType
+{
+    Success,
+    Error,
+    TimeOut
+}

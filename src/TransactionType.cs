@@ -1,0 +1,5 @@
+public enum TransactionType
+{
+    Gain,
+    Spend
+}

@@ -1,0 +1,5 @@
+public enum VisualEffect
+{
+    ScaleDown,
+    Identitiy
+}

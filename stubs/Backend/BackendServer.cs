@@ -1,0 +1,155 @@
+// Stand-in for the game's backend server: answers the game's signed commands (Initialize, Sync, InAppValidation)
+// on 127.0.0.1, keeping accounts and saves in memory. Written from the game's callers (ServerCommandManager,
+// GameCommandManager, InAppManager).
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Security.Cryptography;
+using System.Text;
+using System.Threading;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+
+public class BackendServer
+{
+    private class Account
+    {
+        public long UserId;
+        public long DeviceId;
+        public long PlayerSaveId;
+        public JObject Save;
+    }
+
+    private static readonly JsonSerializerSettings _jsonSettings = new JsonSerializerSettings { DateParseHandling = DateParseHandling.None };
+
+    private readonly Dictionary<string, Account> _accounts = new Dictionary<string, Account>();
+    private HttpListener _listener;
+    private long _lastId;
+
+    public static void Main(string[] args)
+    {
+        int port = args.Length > 0 ? int.Parse(args[0]) : 8642;
+        new BackendServer().Start(port);
+        Console.WriteLine("Backend stand-in listening on http://127.0.0.1:" + port + "/ (Ctrl+C stops it)");
+        Thread.Sleep(Timeout.Infinite);
+    }
+
+    public void Start(int port)
+    {
+        _listener = new HttpListener();
+        _listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+        _listener.Start();
+        new Thread(Listen) { IsBackground = true }.Start();
+    }
+
+    public void Stop()
+    {
+        _listener.Close();
+    }
+
+    private void Listen()
+    {
+        while (true)
+        {
+            HttpListenerContext context;
+            try
+            {
+                context = _listener.GetContext();
+            }
+            catch (Exception)
+            {
+                return; // the listener was stopped
+            }
+            string body = new StreamReader(context.Request.InputStream, Encoding.UTF8).ReadToEnd();
+            string reply;
+            try
+            {
+                reply = Answer(body);
+            }
+            catch (Exception)
+            {
+                reply = Reply(null, "Bad request");
+            }
+            byte[] answer = Encoding.UTF8.GetBytes(reply);
+            context.Response.ContentType = "application/json";
+            context.Response.OutputStream.Write(answer, 0, answer.Length);
+            context.Response.Close();
+        }
+    }
+
+    private string Answer(string body)
+    {
+        JObject request = JsonConvert.DeserializeObject<JObject>(body, _jsonSettings);
+        string command = (string)request["cmd"];
+        string data = (string)request["cmdData"] ?? string.Empty;
+        if ((string)request["hash"] != HashSpecific(command, data, (string)request["platform"]))
+        {
+            Console.WriteLine(command + ": wrong hash, refused");
+            return Reply(null, "Access Forbidden");
+        }
+        JToken param = JsonConvert.DeserializeObject<JToken>(data, _jsonSettings);
+        Account account = FindAccount(request["account"]);
+        switch (command)
+        {
+            case "Initialize":
+                bool newerSave = account.Save != null && Stamp(account.Save["stamp"]) > Stamp(param["stamp"]);
+                Console.WriteLine("Initialize: user " + account.UserId + (newerSave ? ", sends its newer save" : ""));
+                return Reply(new JObject
+                {
+                    ["account"] = new JObject { ["userId"] = account.UserId, ["deviceId"] = account.DeviceId, ["playerSaveId"] = account.PlayerSaveId },
+                    ["gameSave"] = newerSave ? account.Save : null,
+                }, null);
+            case "Sync":
+                long stamp = Math.Max(Stamp(param["stamp"]), account.Save == null ? 0 : Stamp(account.Save["stamp"])) + 1;
+                param["stamp"] = stamp;
+                account.Save = (JObject)param;
+                Console.WriteLine("Sync: user " + account.UserId + ", save stored with stamp " + stamp);
+                return Reply(param, null);
+            case "InAppValidation":
+                Console.WriteLine("InAppValidation: purchase " + param["transactionId"] + " not paid, invalid");
+                return Reply(new JObject { ["purchaseIsValid"] = false, ["purchaseID"] = param["transactionId"] }, null);
+            default:
+                Console.WriteLine(command + ": unknown command");
+                return Reply(null, "Unknown command " + command);
+        }
+    }
+
+    // The account of the request's device id; a new device gets new ids.
+    private Account FindAccount(JToken requestAccount)
+    {
+        string deviceUid = (string)requestAccount?["deviceUid"] ?? string.Empty;
+        if (!_accounts.TryGetValue(deviceUid, out Account account))
+        {
+            account = new Account { UserId = ++_lastId, DeviceId = ++_lastId, PlayerSaveId = ++_lastId };
+            _accounts[deviceUid] = account;
+        }
+        return account;
+    }
+
+    // A stamp as the game writes it: a plain number, or {"Value": n} without the game's converter.
+    private static long Stamp(JToken token)
+    {
+        JToken value = token is JObject holder ? holder.Properties().First().Value : token;
+        return value == null || value.Type == JTokenType.Null ? 0 : (long)value;
+    }
+
+    // CommandJSONResponse {data, hash, error}; data is the GameCommandResult<T> JSON, signed as the game checks it.
+    private static string Reply(JToken response, string error)
+    {
+        string data = error == null ? new JObject { ["response"] = response, ["channel"] = 0 }.ToString(Formatting.None) : string.Empty;
+        return new JObject
+        {
+            ["data"] = data,
+            ["hash"] = error == null ? HashSpecific(data) : string.Empty,
+            ["error"] = error ?? string.Empty,
+        }.ToString(Formatting.None);
+    }
+
+    // Same as the game's HypercubeUtils.HashSpecific: lowercase hex SHA-256 of UTF-8 of the concatenated parts.
+    private static string HashSpecific(params string[] parts)
+    {
+        return Convert.ToHexStringLower(SHA256.HashData(Encoding.UTF8.GetBytes(string.Concat(parts))));
+    }
+}

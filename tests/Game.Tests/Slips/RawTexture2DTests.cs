@@ -1,0 +1,22 @@
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests.Slips
+{
+    public class RawTexture2DTests
+    {
+        // P29: the texture is decoded from RawImageData on use, so its size is the PNG's.
+        [Fact]
+        public void SizeComesFromTheRawPngData()
+        {
+            string dir = SlipScene.Begin();
+            SlipScene.Write(Path.Combine(dir, "Resources", "slip_raw_png.bytes"), SlipScene.Png(3, 2));
+            Host.SetPaths(Path.Combine(dir, "Resources"), Path.Combine(dir, "save"), Path.Combine(dir, "StreamingAssets"));
+            RawTexture2D texture = new RawTexture2D { RawImageData = Resources.Load<TextAsset>("slip_raw_png") };
+
+            Assert.Equal(3, texture.width);
+            Assert.Equal(2, texture.height);
+        }
+    }
+}
