@@ -402,7 +402,7 @@ public class AdsMediationManager : MonoBehaviour
 
         if (_interstitialCB != null)
         {
-            _currentInterstitialPlacementId = null;
+            _currentVideoPlacementId = null;
             _interstitialCB(_interstitialDisplayed);
             _interstitialCB = null;
         }

@@ -181,6 +181,7 @@ namespace UnityEngine
             Input.Clear();
             Time.Clear();
             PlayerPrefs.Unload();
+            DG.Tweening.DOTween.KillAll();
         }
 
         internal static void Register(GameObject go) { _gameObjects.Add(go); }
