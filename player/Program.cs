@@ -18,6 +18,12 @@ public static class Program
     public static int Main(string[] args)
     {
         Start(args);
+        // As a person would, let the boot end (at most 30 s of game time) before the first command.
+        for (float t = 0f; t < 30f && GameManager.Instance.LoadingScreen.activeSelf; t += FrameTime)
+        {
+            Host.Step(FrameTime);
+        }
+        Host.Output.Write(DescribeScreen());
         RunCommands(Console.In);
         return 0;
     }
@@ -84,14 +90,24 @@ public static class Program
             case "quit":
                 return false;
             case "wait":
-                Host.Run(float.Parse(arg, CultureInfo.InvariantCulture));
+                float seconds;
+                if (!float.TryParse(arg, NumberStyles.Float, CultureInfo.InvariantCulture, out seconds))
+                {
+                    goto default;
+                }
+                Host.Run(seconds);
                 break;
             case "tap":
                 Host.QueueTap();
                 Steps(2);
                 break;
             case "key":
-                Host.QueueKey((KeyCode)Enum.Parse(typeof(KeyCode), arg, true));
+                KeyCode key;
+                if (!Enum.TryParse(arg, true, out key))
+                {
+                    goto default;
+                }
+                Host.QueueKey(key);
                 Steps(2);
                 break;
             case "click":
@@ -106,7 +122,7 @@ public static class Program
                 Host.Output.Write(DescribeScreen());
                 break;
             default:
-                Host.Output.WriteLine("unknown command: " + words[0] + " (wait S, tap, key NAME, click NAME, console COMMAND ARGS, screen, quit)");
+                Host.Output.WriteLine("unknown command: " + line + " (wait S, tap, key NAME, click NAME, console COMMAND ARGS, screen, quit)");
                 break;
         }
         return true;
@@ -126,7 +142,7 @@ public static class Program
     static void Click(string name)
     {
         Button button = Host.AllGameObjects
-            .Where(go => go.name == name && go.activeInHierarchy)
+            .Where(go => string.Equals(go.name, name, StringComparison.OrdinalIgnoreCase) && go.activeInHierarchy)
             .Select(go => go.GetComponent<Button>())
             .FirstOrDefault(b => b != null && b.enabled && b.IsInteractable());
         if (button == null)
@@ -161,7 +177,7 @@ public static class Program
         return sb.ToString();
     }
 
-    static void Describe(Transform t, List<string> items, bool isRoot)
+    static void Describe(Transform t, List<string> items, bool isRoot, bool inButton = false)
     {
         if (!t.gameObject.activeSelf || (!isRoot && Scene.Screens.Contains(t.gameObject)))
         {
@@ -174,24 +190,24 @@ public static class Program
             List<string> label = new List<string>();
             foreach (Transform child in t)
             {
-                Describe(child, label, false);
+                Describe(child, label, false, true);
             }
-            items.Add("(" + t.name + (label.Count > 0 ? ": " + string.Join(" ", label) : "") + (button.IsInteractable() ? "" : ", disabled") + ")");
+            items.Add("(" + t.name + (label.Count > 0 ? " " + string.Join(" ", label) : "") + (button.IsInteractable() ? "" : ", disabled") + ")");
             return;
         }
         Text text = t.GetComponent<Text>();
         if (text != null && text.enabled && !string.IsNullOrEmpty(text.text))
         {
-            items.Add(t.name + " \"" + text.text.Replace("\n", " ") + "\"");
+            items.Add((inButton ? "" : t.name + " ") + "\"" + text.text.Replace("\n", " ") + "\"");
         }
         BitmapDigitDisplay digits = t.GetComponent<BitmapDigitDisplay>();
         if (digits != null && !string.IsNullOrEmpty(digits.TextValue))
         {
-            items.Add(t.name + " " + digits.TextValue);
+            items.Add((inButton ? "" : t.name + " ") + digits.TextValue);
         }
         foreach (Transform child in t)
         {
-            Describe(child, items, false);
+            Describe(child, items, false, inButton);
         }
     }
 }

@@ -402,7 +402,7 @@ public class AdsMediationManager : MonoBehaviour
 
         if (_interstitialCB != null)
         {
-            _currentVideoPlacementId = null;
+            _currentInterstitialPlacementId = null;
             _interstitialCB(_interstitialDisplayed);
             _interstitialCB = null;
         }

@@ -51,31 +51,30 @@ public class BackendServer
 
     private void Listen()
     {
-        while (true)
+        try
         {
-            HttpListenerContext context;
-            try
+            while (true)
             {
-                context = _listener.GetContext();
+                HttpListenerContext context = _listener.GetContext();
+                string body = new StreamReader(context.Request.InputStream, Encoding.UTF8).ReadToEnd();
+                string reply;
+                try
+                {
+                    reply = Answer(body);
+                }
+                catch (Exception)
+                {
+                    reply = Reply(null, "Bad request");
+                }
+                byte[] answer = Encoding.UTF8.GetBytes(reply);
+                context.Response.ContentType = "application/json";
+                context.Response.OutputStream.Write(answer, 0, answer.Length);
+                context.Response.Close();
             }
-            catch (Exception)
-            {
-                return; // the listener was stopped
-            }
-            string body = new StreamReader(context.Request.InputStream, Encoding.UTF8).ReadToEnd();
-            string reply;
-            try
-            {
-                reply = Answer(body);
-            }
-            catch (Exception)
-            {
-                reply = Reply(null, "Bad request");
-            }
-            byte[] answer = Encoding.UTF8.GetBytes(reply);
-            context.Response.ContentType = "application/json";
-            context.Response.OutputStream.Write(answer, 0, answer.Length);
-            context.Response.Close();
+        }
+        catch (Exception) when (!_listener.IsListening)
+        {
+            // stopped
         }
     }
 
@@ -95,17 +94,18 @@ public class BackendServer
         {
             case "Initialize":
                 bool newerSave = account.Save != null && Stamp(account.Save["stamp"]) > Stamp(param["stamp"]);
-                Console.WriteLine("Initialize: user " + account.UserId + (newerSave ? ", sends its newer save" : ""));
+                Console.WriteLine("Initialize: user " + account.UserId + ", game's stamp " + Stamp(param["stamp"]) + (newerSave ? ", sends its newer save" : ""));
                 return Reply(new JObject
                 {
                     ["account"] = new JObject { ["userId"] = account.UserId, ["deviceId"] = account.DeviceId, ["playerSaveId"] = account.PlayerSaveId },
                     ["gameSave"] = newerSave ? account.Save : null,
                 }, null);
             case "Sync":
-                long stamp = Math.Max(Stamp(param["stamp"]), account.Save == null ? 0 : Stamp(account.Save["stamp"])) + 1;
+                long gameStamp = Stamp(param["stamp"]);
+                long stamp = Math.Max(gameStamp, account.Save == null ? 0 : Stamp(account.Save["stamp"])) + 1;
                 param["stamp"] = stamp;
                 account.Save = (JObject)param;
-                Console.WriteLine("Sync: user " + account.UserId + ", save stored with stamp " + stamp);
+                Console.WriteLine("Sync: user " + account.UserId + ", save stored, stamp " + gameStamp + " -> " + stamp);
                 return Reply(param, null);
             case "InAppValidation":
                 Console.WriteLine("InAppValidation: purchase " + param["transactionId"] + " not paid, invalid");

@@ -29,6 +29,11 @@ namespace Game.Tests
             LocalRegistryManager.EraseRegistry();
         }
 
+        static void Paced(float seconds)
+        {
+            for (int i = 0; i < (int)(seconds * 30); i++) { Host.Step(1f / 30f); System.Threading.Thread.Sleep(33); }
+        }
+
         static int FreePort()
         {
             TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
@@ -50,14 +55,14 @@ namespace Game.Tests
             Program.Start(new[] { "--data", Path.Combine(Path.GetTempPath(), "backend-tests-" + Guid.NewGuid().ToString("N")) });
             LocalRegistryManager.EraseRegistry();
             HyperCubeSettings.Instance.BackendURL = "http://127.0.0.1:" + _port + "/";
-            Host.Run(seconds);
+            Paced(seconds);
         }
 
         static string RunAndGetError(string command)
         {
             string error = null;
             GameCommandManager.RunGameCommand<string>(command, "obj", (response, status, message) => error = message);
-            Host.Run(1f);
+            Paced(1f);
             return error;
         }
 
@@ -79,7 +84,7 @@ namespace Game.Tests
             bool called = false;
 
             HyperCubeServerManager.Instance.SaveGameToBackend(param => called = true);
-            Host.Run(1f);
+            Paced(1f);
 
             Assert.Equal(before + 1, (long)HyperCubeSaveManager.Instance.GameSaveContainer.Stamp);
             Assert.True(called);
@@ -123,7 +128,7 @@ namespace Game.Tests
             bool called = false;
 
             HyperCubeServerManager.Instance.InitializeBackend(param => called = true);
-            Host.Run(1f);
+            Paced(1f);
 
             Assert.True(called);
         }
@@ -135,7 +140,7 @@ namespace Game.Tests
 
             Boot();
             Assert.False(GameManager.Instance.MenuController.gameObject.activeSelf);
-            Host.Run(8f);
+            Paced(8f);
 
             Assert.True(GameManager.Instance.MenuController.gameObject.activeSelf);
         }

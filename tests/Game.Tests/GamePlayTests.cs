@@ -68,12 +68,13 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TapsOverTheDangersKeepTheRunGoingAndTheScoreRises()
+        public void TapsOverTheDangersKeepTheRunGoingTheScoreRisesAndCoinsCome()
         {
             GamePlayScript play = StartRun(2);
             Transform character = Character(play);
+            long coins = GameManager.Instance.GetCurrentSave().CurrencyAmount.Value;
 
-            for (float t = 0f; t < 20f; t += Frame)
+            for (float t = 0f; t < 30f; t += Frame)
             {
                 int x = Mathf.RoundToInt(character.localPosition.x);
                 if (character.localPosition.y == 0f && Unsafe(BlockAt(play, x + 1)))
@@ -84,8 +85,10 @@ namespace Game.Tests
             }
 
             Assert.True(play.CanAutoPauseGame());
-            Assert.True(play.Score >= 8, "score " + play.Score);
+            Assert.True(play.Score >= 12, "score " + play.Score);
             Assert.Equal(play.Score.ToString(), play.ScoreText.text);
+            // A coin lies on the last block of every CoinsSegmentRate-th segment (10 by default).
+            Assert.True(GameManager.Instance.GetCurrentSave().CurrencyAmount.Value - coins >= 1);
         }
 
         [Fact]

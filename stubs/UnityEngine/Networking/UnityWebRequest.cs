@@ -25,6 +25,8 @@ namespace UnityEngine.Networking
         private volatile string _workerError;
         private volatile bool _workerDone;
         private AsyncOperation _operation;
+        private Task _fetch;
+        private const int FrameWaitMilliseconds = 250;
         private long _downloadedBytes;
         private bool _isError;
 
@@ -76,7 +78,7 @@ namespace UnityEngine.Networking
             _operation = new AsyncOperation();
             Host.OnFrame += Pump;
             CancellationToken token = _cancel.Token;
-            Task.Run(() => Fetch(message, token));
+            _fetch = Task.Run(() => Fetch(message, token));
             return _operation;
         }
 
@@ -117,8 +119,10 @@ namespace UnityEngine.Networking
         }
 
         // Main thread, once per frame: hand the received chunks to the handler, then complete.
+        // Game time runs faster than real time here, so a frame waits a little for the answer.
         private void Pump()
         {
+            _fetch.Wait(FrameWaitMilliseconds);
             bool workerDone = _workerDone;
             byte[] chunk;
             while (_chunks.TryDequeue(out chunk))

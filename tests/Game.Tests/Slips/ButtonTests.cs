@@ -1,4 +1,3 @@
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -24,15 +23,13 @@ namespace Game.Tests.Slips
             Assert.Equal(1f, go.transform.localScale.z, 3);
         }
 
-        // P27: the same for ButtonFXScript with its default press scale.
+        // P27: the same for ButtonFXScript with its default effect (ScaleDown) and press scale.
         [Fact]
         public void ButtonFXScriptPressKeepsZScale()
         {
             Host.Reset();
             GameObject go = new GameObject("Button", typeof(Image));
             ButtonFXScript button = go.AddComponent<ButtonFXScript>();
-            typeof(ButtonFXScript).GetField("_visualEffect", BindingFlags.NonPublic | BindingFlags.Instance)
-                .SetValue(button, VisualEffect.ScaleDown);
             Host.Step(1f / 30f);
 
             button.OnPointerDown(null);

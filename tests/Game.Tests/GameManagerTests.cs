@@ -1,0 +1,118 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// The GameManager's jobs in the player's scene, booted to the home menu with a fresh save and no
+    /// backend answering.
+    /// </summary>
+    public class GameManagerTests
+    {
+        const float Frame = 1f / 30f;
+
+        internal static GameManager Boot()
+        {
+            if (ServerCommandManager.Instance.IsCommandRunning)
+            {
+                ServerCommandManager.Instance.AbortCurrentCommand();
+            }
+            Host.Reset();
+            Program.Start(new[] { "--data", Path.Combine(Path.GetTempPath(), "gamemanager-tests-" + Guid.NewGuid().ToString("N")) });
+            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            HyperCubeSettings.Instance.BackendURL = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
+            probe.Stop();
+            HyperCubeSaveManager.Instance.ResetSave();
+            for (float t = 0f; t < 20f && !GameManager.Instance.MenuController.gameObject.activeSelf; t += Frame)
+            {
+                Host.Step(Frame);
+            }
+            Assert.True(GameManager.Instance.MenuController.gameObject.activeSelf);
+            return GameManager.Instance;
+        }
+
+        [Fact]
+        public void SpendCurrencyWithEnoughCoinsTakesThemSavesAndShowsTheRest()
+        {
+            GameManager game = Boot();
+            game.GetCurrentSave().CurrencyAmount = 100L;
+
+            Assert.True(game.SpendCurrency(30, "Test", "Test"));
+
+            Assert.Equal(70L, game.GetCurrentSave().CurrencyAmount.Value);
+            Assert.Equal(70L, FileManager.Instance.GetJSONObject<HyperCubeGameSaveContainer>("GameSave.json", false, true).CurrencyAmount.Value);
+            Assert.Equal(70L, game.CurrencyDisplay.Value);
+            Assert.False(game.CoinShop.gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void SpendCurrencyWithTooFewCoinsTakesNothingAndOpensTheCoinShop()
+        {
+            GameManager game = Boot();
+            game.GetCurrentSave().CurrencyAmount = 10L;
+            bool opened = false;
+            game.OnCoinShopOpened += () => opened = true;
+
+            Assert.False(game.SpendCurrency(30, "Test", "Test"));
+
+            Assert.Equal(10L, game.GetCurrentSave().CurrencyAmount.Value);
+            Assert.True(game.CoinShop.gameObject.activeSelf);
+            Assert.True(opened);
+        }
+
+        [Fact]
+        public void ContinueWithEnoughCoinsTakesThemAndTheRunGoesOn()
+        {
+            GameManager game = Boot();
+            game.TutorialModeIsOn = false;
+            UnityEngine.Random.InitState(1);
+            game.StartaNewGame();
+            ContinuePopup popup = game.GameView.Continuepopup;
+            for (float t = 0f; t < 60f && !popup.gameObject.activeInHierarchy; t += Frame)
+            {
+                Host.Step(Frame);
+            }
+            long cost = LocalRegistryManager.GetLocalRegistry().Config.ContinueCost;
+            game.GetCurrentSave().CurrencyAmount = cost + 5;
+
+            popup.ContinueWithCoins();
+            bool runGoesOn = false;
+            for (float t = 0f; t < 5f && !runGoesOn; t += Frame)
+            {
+                Host.Step(Frame);
+                runGoesOn = game.GameView.GamePlay.CanAutoPauseGame();
+            }
+
+            Assert.Equal(5L, game.GetCurrentSave().CurrencyAmount.Value);
+            Assert.False(popup.gameObject.activeInHierarchy);
+            Assert.True(runGoesOn);
+            Assert.False(game.GameView._scoreCardScript.gameObject.activeInHierarchy);
+        }
+
+        [Fact]
+        public void LanguageChangeRelocalizesTheHomeMenuAndTheLanguageList()
+        {
+            GameManager game = Boot();
+            Text tapToPlay = game.MenuController.TapToPlayText.GetComponent<Text>();
+            game.ChangeLanguageTo("en");
+            string english = tapToPlay.text;
+
+            game.ChangeLanguageTo("fr");
+            string french = tapToPlay.text;
+            game.ChangeLanguageTo("en");
+
+            Assert.NotEqual(english, french);
+            Assert.Equal(english, tapToPlay.text);
+            int fr = LocalizationManager.SupportedLocales.IndexOf("fr");
+            int en = LocalizationManager.SupportedLocales.IndexOf("en");
+            Assert.True(game.LanguageButtons[fr].ThisButton.interactable);
+            Assert.False(game.LanguageButtons[en].ThisButton.interactable);
+        }
+    }
+}

@@ -1,0 +1,60 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// The player as a person uses it: its scene booted, commands read as from standard input, the
+    /// answers read from its output.
+    /// </summary>
+    public class PlayerTests
+    {
+        /// <summary>
+        /// The lines printed by the nth `screen` command (from 0).
+        /// </summary>
+        static string[] ScreenAt(string output, int n)
+        {
+            string[] blocks = output.Split(new[] { "> screen" }, StringSplitOptions.None);
+            return blocks[n + 1].Split('\n').TakeWhile(l => !l.StartsWith("> ")).Select(l => l.Trim()).Where(l => l.Length > 0).ToArray();
+        }
+
+        [Fact]
+        public void BootsToTheHomeMenuAndARunPlayedFromItEndsOnTheContinueOfferThenTheScoreCard()
+        {
+            Host.Reset();
+            TextWriter console = Host.Output;
+            StringWriter output = new StringWriter();
+            Host.Output = output;
+            try
+            {
+                Program.Start(new[] { "--data", Path.Combine(Path.GetTempPath(), "player-tests-" + Guid.NewGuid().ToString("N")) });
+                // Boot: the backend answers or times out (8 s), then the home menu.
+                Program.RunCommands(new StringReader("wait 10\nscreen\n"));
+                // The first launch's tutorial run stops at each danger until a tap.
+                GameManager.Instance.TutorialModeIsOn = false;
+                UnityEngine.Random.InitState(5);
+                Program.RunCommands(new StringReader("click Play\nwait 1\nscreen\nwait 40\nscreen\nclick ContinueCancel\nwait 2\nscreen\nquit\nscreen\n"));
+            }
+            finally
+            {
+                Host.Output = console;
+            }
+            string text = output.ToString();
+
+            Assert.Contains(ScreenAt(text, 0), l => l.StartsWith("[HomeMenu]") && l.Contains("(Play "));
+            Assert.Contains(ScreenAt(text, 1), l => l.StartsWith("[GameView] Score \"0\""));
+            Match end = Regex.Match(text, @"Run ended on \w+, score (\d+)");
+            Assert.True(end.Success, text);
+            long score = long.Parse(end.Groups[1].Value);
+            Assert.True(score >= 1);
+            Assert.Contains(ScreenAt(text, 2), l => l.StartsWith("[ContinuePopup]") && l.Contains("(ContinueCancel "));
+            Assert.Contains(ScreenAt(text, 3), l => l.StartsWith("[ScoreCard]") && l.Contains("| Score \"" + score + "\""));
+            // Nothing after quit runs.
+            Assert.Equal(4, Regex.Matches(text, "> screen").Count);
+        }
+    }
+}
