@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine (Unity engine core): the Android JNI bridge of a device with no Java side. It never throws;
-// GetStatic of an object gives a fresh object, every other field read or call gives the type's default.
+// GetStatic of an object gives a fresh object, GetLanguageCode gives Host.DeviceLanguageCode, every other field read or
+// call gives the type's default.
 using System;
 
 namespace UnityEngine
@@ -14,7 +15,10 @@ namespace UnityEngine
         }
 
         public void Call(string methodName, params object[] args) { }
-        public T Call<T>(string methodName, params object[] args) { return default(T); }
+        public T Call<T>(string methodName, params object[] args)
+        {
+            return methodName == "GetLanguageCode" ? (T)(object)Host.DeviceLanguageCode : default(T);
+        }
         public void CallStatic(string methodName, params object[] args) { }
         public T CallStatic<T>(string methodName, params object[] args) { return default(T); }
 

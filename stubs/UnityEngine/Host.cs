@@ -31,6 +31,9 @@ namespace UnityEngine
 
         public static TextWriter Output { get; set; } = Console.Out;
 
+        // The device's language code as its Android plugin reports it (null when it reports none).
+        public static string DeviceLanguageCode { get; set; }
+
         public static event Action OnFrame;
 
         public static void Notice(string line)
@@ -180,6 +183,7 @@ namespace UnityEngine
             Resources.Clear();
             Input.Clear();
             Time.Clear();
+            DeviceLanguageCode = null;
             PlayerPrefs.Unload();
             DG.Tweening.DOTween.KillAll();
         }

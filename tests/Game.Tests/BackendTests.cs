@@ -29,11 +29,6 @@ namespace Game.Tests
             LocalRegistryManager.EraseRegistry();
         }
 
-        static void Paced(float seconds)
-        {
-            for (int i = 0; i < (int)(seconds * 30); i++) { Host.Step(1f / 30f); System.Threading.Thread.Sleep(33); }
-        }
-
         static int FreePort()
         {
             TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
@@ -55,14 +50,14 @@ namespace Game.Tests
             Program.Start(new[] { "--data", Path.Combine(Path.GetTempPath(), "backend-tests-" + Guid.NewGuid().ToString("N")) });
             LocalRegistryManager.EraseRegistry();
             HyperCubeSettings.Instance.BackendURL = "http://127.0.0.1:" + _port + "/";
-            Paced(seconds);
+            Host.Run(seconds);
         }
 
         static string RunAndGetError(string command)
         {
             string error = null;
             GameCommandManager.RunGameCommand<string>(command, "obj", (response, status, message) => error = message);
-            Paced(1f);
+            Host.Run(1f);
             return error;
         }
 
@@ -84,7 +79,7 @@ namespace Game.Tests
             bool called = false;
 
             HyperCubeServerManager.Instance.SaveGameToBackend(param => called = true);
-            Paced(1f);
+            Host.Run(1f);
 
             Assert.Equal(before + 1, (long)HyperCubeSaveManager.Instance.GameSaveContainer.Stamp);
             Assert.True(called);
@@ -128,7 +123,7 @@ namespace Game.Tests
             bool called = false;
 
             HyperCubeServerManager.Instance.InitializeBackend(param => called = true);
-            Paced(1f);
+            Host.Run(1f);
 
             Assert.True(called);
         }
@@ -140,7 +135,7 @@ namespace Game.Tests
 
             Boot();
             Assert.False(GameManager.Instance.MenuController.gameObject.activeSelf);
-            Paced(8f);
+            Host.Run(8f);
 
             Assert.True(GameManager.Instance.MenuController.gameObject.activeSelf);
         }
