@@ -23,6 +23,8 @@ public static class Program
         {
             Host.Step(FrameTime);
         }
+        // One more frame, so the home menu's buttons have started.
+        Host.Step(FrameTime);
         Host.Output.Write(DescribeScreen());
         RunCommands(Console.In);
         return 0;

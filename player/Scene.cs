@@ -150,6 +150,10 @@ public static class Scene
         game.CoinShop = shop;
         Label(shopObject.transform, "Title", "coinshop_title");
         Btn(shopObject.transform, "CoinShopClose", "close_button", shop.Close);
+        foreach (string offerId in new[] { "coins_small", "coins_medium", "coins_large" })
+        {
+            Btn(shopObject.transform, offerId, null, () => shop.BuyOffer(offerId));
+        }
 
         // Credits.
         GameObject creditsObject = Panel("Credits", canvas, false);

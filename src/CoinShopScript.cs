@@ -31,4 +31,23 @@ public class CoinShopScript : MonoBehaviour
     {
         GameManager.Instance.CloseCoinShop();
     }
+
+    /// <summary>
+    /// Buys a coin offer in-app; its coins are added once the purchase is validated.
+    /// </summary>
+    public void BuyOffer(string offerId)
+    {
+        InAppManager.Instance.PurchaseInApp(LocalRegistryManager.GetLocalRegistry().GetOfferById(offerId), OnOfferPurchased);
+    }
+
+    private void OnOfferPurchased(bool success, Offer offer)
+    {
+        if (success)
+        {
+            HyperCubeGameSaveContainer save = GameManager.Instance.GetCurrentSave();
+            save.CurrencyAmount = save.CurrencyAmount.Value + offer.Amount.Value;
+            HyperCubePlatform.Instance.SaveGame(true);
+            GameManager.Instance.UpdateCurrencyDisplay();
+        }
+    }
 }

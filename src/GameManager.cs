@@ -169,6 +169,8 @@ public class GameManager : MonoBehaviour
             save.HighScore = score;
         }
         save.GameSave.CompletedGames++;
+        save.AchievementsProgression.UpdateAchievement("runs_completed");
+        save.AchievementsProgression.UpdateAchievement("best_score", (int)save.HighScore.Value, true);
         HyperCubePlatform.Instance.SaveGame(true);
         GameView._scoreCardScript.Show(score, save.HighScore.Value);
     }
