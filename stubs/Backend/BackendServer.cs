@@ -26,6 +26,7 @@ public class BackendServer
 
     private readonly Dictionary<string, Account> _accounts = new Dictionary<string, Account>();
     private HttpListener _listener;
+    private volatile bool _stopped;
     private long _lastId;
 
     public static void Main(string[] args)
@@ -46,14 +47,15 @@ public class BackendServer
 
     public void Stop()
     {
+        _stopped = true;
         _listener.Close();
     }
 
     private void Listen()
     {
-        try
+        while (!_stopped)
         {
-            while (true)
+            try
             {
                 HttpListenerContext context = _listener.GetContext();
                 string body = new StreamReader(context.Request.InputStream, Encoding.UTF8).ReadToEnd();
@@ -71,10 +73,10 @@ public class BackendServer
                 context.Response.OutputStream.Write(answer, 0, answer.Length);
                 context.Response.Close();
             }
-        }
-        catch (Exception) when (!_listener.IsListening)
-        {
-            // stopped
+            catch (Exception e) when (_stopped || e is HttpListenerException || e is IOException)
+            {
+                // stopped, or the game gave up on this request
+            }
         }
     }
 
