@@ -41,13 +41,7 @@ namespace Game.Tests
         // A fresh scene and registry, the game's BackendURL pointed at the port, then `seconds` of boot.
         void Boot(float seconds = 3f)
         {
-            // An earlier test's command still in flight would make this boot's Initialize throw "already running".
-            if (ServerCommandManager.Instance.IsCommandRunning)
-            {
-                ServerCommandManager.Instance.AbortCurrentCommand();
-            }
-            Host.Reset();
-            Program.Start(new[] { "--data", Path.Combine(Path.GetTempPath(), "backend-tests-" + Guid.NewGuid().ToString("N")) });
+            GameManagerTests.StartProgram("backend-tests");
             LocalRegistryManager.EraseRegistry();
             HyperCubeSettings.Instance.BackendURL = "http://127.0.0.1:" + _port + "/";
             Host.Run(seconds);

@@ -16,14 +16,24 @@ namespace Game.Tests
     {
         const float Frame = 1f / 30f;
 
-        internal static GameManager Boot()
+        /// <summary>
+        /// A fresh scene as the player builds it, with its own save folder. An earlier test's backend
+        /// command still in flight (its timeout went with the old scene) would make this boot's
+        /// Initialize throw "already running", so it is aborted first.
+        /// </summary>
+        internal static void StartProgram(string saveName)
         {
             if (ServerCommandManager.Instance.IsCommandRunning)
             {
                 ServerCommandManager.Instance.AbortCurrentCommand();
             }
             Host.Reset();
-            Program.Start(new[] { "--data", Path.Combine(Path.GetTempPath(), "gamemanager-tests-" + Guid.NewGuid().ToString("N")) });
+            Program.Start(new[] { "--data", Path.Combine(Path.GetTempPath(), saveName + "-" + Guid.NewGuid().ToString("N")) });
+        }
+
+        internal static GameManager Boot()
+        {
+            StartProgram("gamemanager-tests");
             TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
             HyperCubeSettings.Instance.BackendURL = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";

@@ -16,9 +16,7 @@ namespace Game.Tests
 
         static GamePlayScript StartRun(int seed)
         {
-            Host.Reset();
-            string data = Path.Combine(Path.GetTempPath(), "gameplay-tests-" + Guid.NewGuid().ToString("N"));
-            Program.Start(new[] { "--data", data });
+            GameManagerTests.StartProgram("gameplay-tests");
             Host.Run(3f);
             UnityEngine.Random.InitState(seed);
             GameManager.Instance.TutorialModeIsOn = false;

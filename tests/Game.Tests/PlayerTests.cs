@@ -25,13 +25,12 @@ namespace Game.Tests
         [Fact]
         public void BootsToTheHomeMenuAndARunPlayedFromItEndsOnTheContinueOfferThenTheScoreCard()
         {
-            Host.Reset();
             TextWriter console = Host.Output;
             StringWriter output = new StringWriter();
             Host.Output = output;
             try
             {
-                Program.Start(new[] { "--data", Path.Combine(Path.GetTempPath(), "player-tests-" + Guid.NewGuid().ToString("N")) });
+                GameManagerTests.StartProgram("player-tests");
                 // Boot: the backend answers or times out (8 s), then the home menu.
                 Program.RunCommands(new StringReader("wait 10\nscreen\n"));
                 // The first launch's tutorial run stops at each danger until a tap.
