@@ -77,7 +77,6 @@ public class StreamDownloader : DownloadHandlerScript, IDisposable
         {
             _binaryWriter.Flush();
             _binaryWriter.Close();
-            _binaryWriter.BaseStream.Dispose();
             _binaryWriter = null;
         }
         Buffer = new byte[50000];
@@ -93,7 +92,6 @@ public class StreamDownloader : DownloadHandlerScript, IDisposable
             if (_binaryWriter != null) {
                 _binaryWriter.Flush();
                 _binaryWriter.Close();
-                _binaryWriter.BaseStream.Dispose();
                 _binaryWriter = null;
             }
         }
