@@ -65,7 +65,7 @@ public class OptimizedTextureLoader : MonoBehaviour
                         float sizeX = s.textureRect.width * scaleX;
                         float sizeY = s.textureRect.height * scaleY;
 
-                        Sprite newSprite = Sprite.Create(texture, new Rect(posX, posY, sizeX, sizeY), s.pivot);
+                        Sprite newSprite = Sprite.Create(texture, new Rect(posX, posY, sizeX, sizeY), new Vector2(s.pivot.x / s.rect.width, s.pivot.y / s.rect.height));
                         img.sprite = newSprite;
 
 

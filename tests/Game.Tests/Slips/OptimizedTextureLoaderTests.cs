@@ -1,0 +1,28 @@
+using System.IO;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests.Slips
+{
+    public class OptimizedTextureLoaderTests
+    {
+        // P36: a sprite cut from a texture loaded at half size keeps its pivot at the centre of its new rect.
+        [Fact]
+        public void ReloadedSpriteKeepsItsPivot()
+        {
+            string dir = SlipScene.Begin();
+            SlipScene.Write(Path.Combine(dir, "Resources", "slip_half.bytes"), SlipScene.Png(400, 800));
+            Host.SetPaths(Path.Combine(dir, "Resources"), Path.Combine(dir, "save"), Path.Combine(dir, "StreamingAssets"));
+            GameObject screen = new GameObject("Screen");
+            Image image = new GameObject("Picture", typeof(Image)).GetComponent<Image>();
+            image.transform.SetParent(screen.transform, false);
+            Texture2D original = new Texture2D(800, 1600) { name = "slip_half" };
+            image.sprite = Sprite.Create(original, new Rect(0f, 0f, 400f, 800f), new Vector2(0.5f, 0.5f));
+
+            screen.AddComponent<OptimizedTextureLoader>();
+
+            Assert.Equal(new Vector2(100f, 200f), image.sprite.pivot);
+        }
+    }
+}
