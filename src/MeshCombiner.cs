@@ -62,7 +62,7 @@ public class MeshCombiner
 
         foreach (GameObject child in newChildren)
         {
-            child.transform.parent = rootObject.transform;
+            child.transform.SetParent(rootObject.transform, false);
             // Zero local position works only because vertices are already in root space.
             child.transform.localPosition = Vector3.zero;
         }
