@@ -72,7 +72,7 @@ public class BestFitStaticFont : MonoBehaviour
                     Debug.LogWarning("Huge calculations in width");
                     break;
                 }
-                int mid = (iMax + iMin) / 2;
+                int mid = (iMax + iMin + 1) / 2;
                 _text.fontSize = mid;
                 float preferredHeight = _text.preferredHeight;
                 if (preferredHeight > textRectHeight)
@@ -81,10 +81,6 @@ public class BestFitStaticFont : MonoBehaviour
                 }
                 else
                 {
-                    // When iMin is mid the range has two values and iMin fits, so stopping avoids
-                    // an endless loop.
-                    if (iMin == mid)
-                        break;
                     iMin = mid;
                 }
             }
@@ -109,7 +105,7 @@ public class BestFitStaticFont : MonoBehaviour
                     Debug.LogWarning("Huge calculations in height");
                     break;
                 }
-                int mid = (iMax + iMin) / 2;
+                int mid = (iMax + iMin + 1) / 2;
                 _text.fontSize = mid;
                 float prefWidth = _text.preferredWidth;
                 if (prefWidth > maxWidth)
@@ -118,8 +114,6 @@ public class BestFitStaticFont : MonoBehaviour
                 }
                 else
                 {
-                    if (iMin == mid)
-                        break;
                     iMin = mid;
                 }
             }
