@@ -199,6 +199,12 @@ public class PoolManager
 
     public void Destroy(string prefabName)
     {
+        var pool = GetPool(prefabName);
+        while (pool.pool.Count > 0)
+        {
+            GameObject.Destroy(pool.pool.Dequeue());
+        }
+        _pools.Remove(prefabName);
     }
 
     /// <summary>
