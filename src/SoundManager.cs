@@ -528,7 +528,7 @@ public class SoundManager
                     DOVirtual.DelayedCall(length, delegate ()
                     {
                         ReleaseAudioSource(tmp);
-                    });
+                    }).SetTarget(tmp);
                 }
             }
         }
@@ -537,6 +537,16 @@ public class SoundManager
     }
     public void StopSound(string soundPrefabName)
     {
+        Initialize();
+        AudioClip clip = Resources.Load<AudioClip>(soundPrefabName);
+        foreach (AudioSource channel in _listener.GetComponentsInChildren<AudioSource>())
+        {
+            if (channel.clip == clip)
+            {
+                DOTween.Kill(channel);
+                ReleaseAudioSource(channel);
+            }
+        }
     }
 
     /// <summary>

@@ -68,6 +68,13 @@ namespace DG.Tweening
             return t;
         }
 
+        // DOTween.Kill(target) kills the tweens given this target.
+        public static T SetTarget<T>(this T t, object target) where T : Tween
+        {
+            t.Target = target as Object;
+            return t;
+        }
+
         public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween
         {
             t.OnCompleteCallback = action;
