@@ -47,7 +47,11 @@ public class IndySelector : MonoBehaviour
     private void ShowCharacter()
     {
         bool owned = Game.OwnedCharacters.Contains(ShownId);
-        Display.Init(ShownId, !owned);
+        // Init keeps the lock of a character already shown, so it is set here too.
+        if (Display.Init(ShownId))
+        {
+            Display.Locked = !owned;
+        }
         PlayButton.SetActive(owned);
         BuyButton.SetActive(!owned);
         Offer offer = GetOffer(ShownId);
