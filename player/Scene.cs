@@ -150,10 +150,18 @@ public static class Scene
         game.CoinShop = shop;
         Label(shopObject.transform, "Title", "coinshop_title");
         Btn(shopObject.transform, "CoinShopClose", "close_button", shop.Close);
-        foreach (string offerId in new[] { "coins_small", "coins_medium", "coins_large" })
+        List<Button> offerButtons = new List<Button>();
+        foreach (Offer offer in LocalRegistryManager.GetLocalRegistry().Config.Offers)
         {
-            Btn(shopObject.transform, offerId, null, () => shop.BuyOffer(offerId));
+            if (offer.IsAnInApp && offer.Amount.Value > 0)
+            {
+                string offerId = offer.Id;
+                Button button = Btn(shopObject.transform, offerId, null, () => shop.BuyOffer(offerId));
+                Label(button.transform, "Label", null);
+                offerButtons.Add(button);
+            }
         }
+        shop.OfferButtons = offerButtons.ToArray();
 
         // Credits.
         GameObject creditsObject = Panel("Credits", canvas, false);

@@ -1,13 +1,27 @@
 using UnityEngine;
+using UnityEngine.UI;
 
+// Scene wiring (public fields):
+//   OfferButtons - one per in-app coin offer of the config, each named by its offer's id and buying it
+//                  with BuyOffer(id), with a Text child for its label.
 public class CoinShopScript : MonoBehaviour
 {
+    public Button[] OfferButtons;
 
     bool _displayed = false;
 
     public void OnEnable()
     {
         _displayed = true;
+        // Each offer shows its amount and its price, which the store may only know once initialized.
+        foreach (Button button in OfferButtons)
+        {
+            Offer offer = LocalRegistryManager.GetLocalRegistry().GetOfferById(button.name);
+            if (offer != null)
+            {
+                button.GetComponentInChildren<Text>().text = offer.Amount.Value + " - " + offer.FormattedPrice;
+            }
+        }
     }
 
     public void OnDisable()

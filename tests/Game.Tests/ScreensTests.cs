@@ -25,5 +25,18 @@ namespace Game.Tests
             Assert.Contains("Ninja", game.GetCurrentSave().GameSave.OwnedCharacters);
             Assert.False(game.CharacterSelect.CharactersManager.Display.Locked);
         }
+
+        [Fact]
+        public void TheCoinShopShowsEachInAppCoinOfferWithItsAmountAndPrice()
+        {
+            // A fresh registry, as a new program has, so its offers are the bundled config's.
+            LocalRegistryManager.EraseRegistry();
+            GameManager game = GameManagerTests.Boot();
+
+            game.OpenCoinShop();
+
+            Assert.Equal(new[] { "coins_small 500 - N/A", "coins_medium 1500 - N/A", "coins_large 5000 - N/A" },
+                game.CoinShop.OfferButtons.Select(b => b.name + " " + b.GetComponentInChildren<Text>().text));
+        }
     }
 }
