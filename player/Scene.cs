@@ -172,15 +172,15 @@ public static class Scene
         Btn(creditsObject.transform, "CreditsBack", "back_button", credits.GoBack);
         Btn(homeObject.transform, "Credits", "credits_button", () => Switch(homeObject, creditsObject));
 
-        // Language list: one row per supported locale, in that order.
+        // Language list: one row per language name, the device's first, in that order.
         GameObject languages = Panel("Languages", canvas, false);
         game.LanguageList = languages;
         Label(languages.transform, "Title", "languages_title");
-        game.LanguageButtons = new LanguageSelector[LocalizationManager.SupportedLocales.Count];
+        List<string> languageNames = LocalizationManager.Instance.LanguagesNamesList();
+        game.LanguageButtons = new LanguageSelector[languageNames.Count];
         for (int i = 0; i < game.LanguageButtons.Length; i++)
         {
-            string nativeName = LocalizationManager.Instance.GetLanguageNativeName(LocalizationManager.SupportedLocales[i]);
-            Button row = Btn(languages.transform, nativeName, null);
+            Button row = Btn(languages.transform, languageNames[i], null);
             LanguageSelector language = row.gameObject.AddComponent<LanguageSelector>();
             language.ThisButton = row;
             language.ButtonSprite = row.GetComponent<Image>();

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 
 // Scene wiring (public fields):
@@ -9,7 +10,7 @@ using UnityEngine;
 //   CoinShop        - the coin shop screen (CoinShopScript).
 //   Credits         - the credits screen (CreditsScreenScript).
 //   LanguageList    - the language list screen; LanguageButtons are its entries, one per
-//                     LocalizationManager.SupportedLocales entry, in that order.
+//                     LocalizationManager.LanguagesNamesList() entry, in that order.
 //   LoadingScreen   - shown while the game boots, hidden when the home menu shows.
 //   CurrencyDisplay - the coin counter (BitmapDigitDisplay).
 // Buttons: open coin shop -> OpenCoinShop.
@@ -243,10 +244,11 @@ public class GameManager : MonoBehaviour
     private void InitLanguageList()
     {
         string current = LocalizationManager.Instance.LanguageCodeSuffix;
-        for (int i = 0; i < LanguageButtons.Length && i < LocalizationManager.SupportedLocales.Count; i++)
+        List<string> names = LocalizationManager.Instance.LanguagesNamesList();
+        for (int i = 0; i < LanguageButtons.Length && i < names.Count; i++)
         {
-            string code = LocalizationManager.SupportedLocales[i];
-            LanguageButtons[i].Init(code, LocalizationManager.Instance.GetLanguageNativeName(code), code == current);
+            string code = LocalizationManager.Instance.GetLanguageCodeFromName(names[i]);
+            LanguageButtons[i].Init(code, names[i], code == current);
         }
     }
 

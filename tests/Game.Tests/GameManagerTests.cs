@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -119,8 +120,9 @@ namespace Game.Tests
 
             Assert.NotEqual(english, french);
             Assert.Equal(english, tapToPlay.text);
-            int fr = LocalizationManager.SupportedLocales.IndexOf("fr");
-            int en = LocalizationManager.SupportedLocales.IndexOf("en");
+            List<string> names = LocalizationManager.Instance.LanguagesNamesList();
+            int fr = names.IndexOf(LocalizationManager.Instance.GetLanguageNativeName("fr"));
+            int en = names.IndexOf(LocalizationManager.Instance.GetLanguageNativeName("en"));
             Assert.True(game.LanguageButtons[fr].ThisButton.interactable);
             Assert.False(game.LanguageButtons[en].ThisButton.interactable);
         }

@@ -38,5 +38,22 @@ namespace Game.Tests
             Assert.Equal(new[] { "coins_small 500 - N/A", "coins_medium 1500 - N/A", "coins_large 5000 - N/A" },
                 game.CoinShop.OfferButtons.Select(b => b.name + " " + b.GetComponentInChildren<Text>().text));
         }
+
+        [Fact]
+        public void TheLanguageListShowsTheDeviceLanguageFirstThenTheOthersByName()
+        {
+            GameManager game = GameManagerTests.Boot();
+
+            game.LanguageList.SetActive(true);
+            game.LanguageButtons.First(b => b.name == "Français").ThisButton.onClick.Invoke();
+            string picked = LocalizationManager.Instance.LanguageCodeSuffix;
+            game.ChangeLanguageTo("en");
+
+            // The rows' names are what the player's `click` finds them by.
+            string[] shown = { "English", "Deutsch", "Español", "Français", "Italiano" };
+            Assert.Equal(shown, game.LanguageButtons.Select(b => b.LanguageName.text));
+            Assert.Equal(shown, game.LanguageButtons.Select(b => b.name));
+            Assert.Equal("fr", picked);
+        }
     }
 }
