@@ -55,5 +55,26 @@ namespace Game.Tests
             Assert.Equal(shown, game.LanguageButtons.Select(b => b.name));
             Assert.Equal("fr", picked);
         }
+
+        [Fact]
+        public void EveryLanguageFileHoldsEveryKeyTheCodeNames()
+        {
+            GameManager game = GameManagerTests.Boot();
+            ToggleButtonScript toggle = new GameObject("Toggle").AddComponent<ToggleButtonScript>();
+            List<string> keys = Host.AllGameObjects.SelectMany(go => go.GetComponents<LocalizedTextField>()).Select(f => f.LocalizedText)
+                .Concat(Host.AllGameObjects.SelectMany(go => go.GetComponents<TextLocalizer>()).Select(l => l.LocalizationKey))
+                .Where(k => !string.IsNullOrEmpty(k)).Concat(new[] { toggle.OnString, toggle.OffString }).ToList();
+            // Each branch of LocalizeTime, with one and with more of each unit.
+            TimeSpan[] spans = { new TimeSpan(1, 1, 0, 0), new TimeSpan(2, 2, 0, 0), new TimeSpan(1, 1, 0), new TimeSpan(2, 2, 0), new TimeSpan(0, 1, 1), new TimeSpan(0, 2, 2) };
+
+            foreach (string code in LocalizationManager.SupportedLocales)
+            {
+                game.ChangeLanguageTo(code);
+                Assert.Equal(code, LocalizationManager.Instance.LanguageCodeSuffix);
+                Assert.All(keys, k => Assert.NotEqual(k, LocalizationManager.Instance.Localize(k)));
+                Assert.All(spans, s => Assert.DoesNotContain("time_", LocalizationManager.Instance.LocalizeTime(s) + LocalizationManager.Instance.LocalizeTime(s, true)));
+            }
+            game.ChangeLanguageTo("en");
+        }
     }
 }
