@@ -65,7 +65,6 @@ public static class Scene
         Host.RegisterPrefab("Sound/SoundFX/button_click", AudioClip.Create("button_click", 4410, 1, 44100, false));
         Host.RegisterPrefab("Tutorial/ClickTuto", Picture("ClickTuto", null).gameObject);
         Host.RegisterPrefab("Tutorial/SwipeTuto", Picture("SwipeTuto", null).gameObject);
-        Host.RegisterPrefab("errorTex", new Texture2D(2, 2) { name = "errorTex" });
     }
 
     static void BuildGameScreens(Transform canvas, GameManager game)

@@ -76,5 +76,18 @@ namespace Game.Tests
             }
             game.ChangeLanguageTo("en");
         }
+
+        [Fact]
+        public void AMissingImageIsAnsweredWithTheErrorTexture()
+        {
+            GameManagerTests.Boot();
+            Texture2D texture = null;
+
+            ImageManager.Instance.GetTexture("no_such_image.png", (name, t) => texture = t);
+            Host.Run(1f);
+
+            Assert.Equal("errorTex", texture.name);
+            Assert.Equal(8, texture.width);
+        }
     }
 }
