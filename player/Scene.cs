@@ -65,7 +65,6 @@ public static class Scene
         Host.RegisterPrefab("Sound/SoundFX/button_click", AudioClip.Create("button_click", 4410, 1, 44100, false));
         Host.RegisterPrefab("Tutorial/ClickTuto", Picture("ClickTuto", null).gameObject);
         Host.RegisterPrefab("Tutorial/SwipeTuto", Picture("SwipeTuto", null).gameObject);
-        Host.RegisterPrefab("errorTex", new Texture2D(2, 2) { name = "errorTex" });
     }
 
     static void BuildGameScreens(Transform canvas, GameManager game)
@@ -150,10 +149,18 @@ public static class Scene
         game.CoinShop = shop;
         Label(shopObject.transform, "Title", "coinshop_title");
         Btn(shopObject.transform, "CoinShopClose", "close_button", shop.Close);
-        foreach (string offerId in new[] { "coins_small", "coins_medium", "coins_large" })
+        List<Button> offerButtons = new List<Button>();
+        foreach (Offer offer in LocalRegistryManager.GetLocalRegistry().Config.Offers)
         {
-            Btn(shopObject.transform, offerId, null, () => shop.BuyOffer(offerId));
+            if (offer.IsAnInApp && offer.Amount.Value > 0)
+            {
+                string offerId = offer.Id;
+                Button button = Btn(shopObject.transform, offerId, null, () => shop.BuyOffer(offerId));
+                Label(button.transform, "Label", null);
+                offerButtons.Add(button);
+            }
         }
+        shop.OfferButtons = offerButtons.ToArray();
 
         // Credits.
         GameObject creditsObject = Panel("Credits", canvas, false);
@@ -164,15 +171,15 @@ public static class Scene
         Btn(creditsObject.transform, "CreditsBack", "back_button", credits.GoBack);
         Btn(homeObject.transform, "Credits", "credits_button", () => Switch(homeObject, creditsObject));
 
-        // Language list: one row per supported locale, in that order.
+        // Language list: one row per language name, the device's first, in that order.
         GameObject languages = Panel("Languages", canvas, false);
         game.LanguageList = languages;
         Label(languages.transform, "Title", "languages_title");
-        game.LanguageButtons = new LanguageSelector[LocalizationManager.SupportedLocales.Count];
+        List<string> languageNames = LocalizationManager.Instance.LanguagesNamesList();
+        game.LanguageButtons = new LanguageSelector[languageNames.Count];
         for (int i = 0; i < game.LanguageButtons.Length; i++)
         {
-            string nativeName = LocalizationManager.Instance.GetLanguageNativeName(LocalizationManager.SupportedLocales[i]);
-            Button row = Btn(languages.transform, nativeName, null);
+            Button row = Btn(languages.transform, languageNames[i], null);
             LanguageSelector language = row.gameObject.AddComponent<LanguageSelector>();
             language.ThisButton = row;
             language.ButtonSprite = row.GetComponent<Image>();
