@@ -47,6 +47,7 @@ public class GameViewScript : MonoBehaviour
 	{      
         GamePlay.StartPlay();
         ScoreDisplayer.SetActive(!DisableUI);
+        CallbackInvoker.Instance.InvokeCallback(RequestBannerDisplay);
 	}
 
     void RequestBannerDisplay(object param)

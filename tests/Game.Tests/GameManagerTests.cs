@@ -23,12 +23,17 @@ namespace Game.Tests
         /// </summary>
         internal static void StartProgram(string saveName)
         {
+            StartProgramOn(Path.Combine(Path.GetTempPath(), saveName + "-" + Guid.NewGuid().ToString("N")));
+        }
+
+        static void StartProgramOn(string dataDir)
+        {
             if (ServerCommandManager.Instance.IsCommandRunning)
             {
                 ServerCommandManager.Instance.AbortCurrentCommand();
             }
             Host.Reset();
-            Program.Start(new[] { "--data", Path.Combine(Path.GetTempPath(), saveName + "-" + Guid.NewGuid().ToString("N")) });
+            Program.Start(new[] { "--data", dataDir });
         }
 
         internal static GameManager Boot()
@@ -39,12 +44,45 @@ namespace Game.Tests
             HyperCubeSettings.Instance.BackendURL = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
             probe.Stop();
             HyperCubeSaveManager.Instance.ResetSave();
+            return WaitForHomeMenu();
+        }
+
+        /// <summary>
+        /// The program started again on the save of the last boot: a new session.
+        /// </summary>
+        internal static GameManager Reboot()
+        {
+            StartProgramOn(Application.persistentDataPath);
+            return WaitForHomeMenu();
+        }
+
+        static GameManager WaitForHomeMenu()
+        {
             for (float t = 0f; t < 20f && !GameManager.Instance.MenuController.gameObject.activeSelf; t += Frame)
             {
                 Host.Step(Frame);
             }
             Assert.True(GameManager.Instance.MenuController.gameObject.activeSelf);
             return GameManager.Instance;
+        }
+
+        /// <summary>
+        /// What the program prints while the action runs.
+        /// </summary>
+        internal static string Output(Action action)
+        {
+            TextWriter console = Host.Output;
+            StringWriter output = new StringWriter();
+            Host.Output = output;
+            try
+            {
+                action();
+            }
+            finally
+            {
+                Host.Output = console;
+            }
+            return output.ToString();
         }
 
         [Fact]

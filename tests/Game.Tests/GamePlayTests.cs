@@ -90,6 +90,30 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ARunOfTheSecondSessionShowsTheInGameBannerUntilItEnds()
+        {
+            LocalRegistryManager.EraseRegistry();
+            GameManager game = GameManagerTests.Boot();
+            string first = GameManagerTests.Output(() =>
+            {
+                game.StartaNewGame();
+                Host.Run(1f);
+            });
+            game = GameManagerTests.Reboot();
+            string second = GameManagerTests.Output(() =>
+            {
+                game.StartaNewGame();
+                Host.Run(1f);
+                game.InitiateGameEnd();
+            });
+
+            Assert.DoesNotContain("banner shown", first);
+            int shown = second.IndexOf("AdMob: banner shown");
+            Assert.True(shown >= 0, second);
+            Assert.True(second.IndexOf("AdMob: banner hidden", shown) > shown, second);
+        }
+
+        [Fact]
         public void PauseStopsTheCharacterAndResumeMovesItOn()
         {
             GamePlayScript play = StartRun(3);
