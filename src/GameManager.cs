@@ -97,10 +97,21 @@ public class GameManager : MonoBehaviour
     private void OnBackendInitialized(object param)
     {
         AdsMediationManager.Instance.Initialize();
-        SocialPlatformsManager.Instance.Init();
+        SocialPlatformsManager.Instance.Init(OnSocialSignIn);
         InitLanguageList();
         LoadingScreen.SetActive(false);
         MenuController.gameObject.SetActive(true);
+    }
+
+    /// <summary>
+    /// Achievements completed earlier are reported again to the platform signed in to.
+    /// </summary>
+    private void OnSocialSignIn(object signedIn)
+    {
+        if ((bool)signedIn)
+        {
+            GetCurrentSave().AchievementsProgression.RefreshAchievementsComplitionOnSocialPlatforms();
+        }
     }
 
     public HyperCubeGameSaveContainer GetCurrentSave()

@@ -144,6 +144,18 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AnAchievementCompletedInARunIsReportedAgainAfterANewBoot()
+        {
+            GameManager game = Boot();
+            game.StartaNewGame();
+            game.InitiateGameEnd();
+
+            string reboot = Output(() => Reboot());
+
+            Assert.Contains("Social: achievement achievement_first_run progress 100", reboot);
+        }
+
+        [Fact]
         public void LanguageChangeRelocalizesTheHomeMenuAndTheLanguageList()
         {
             GameManager game = Boot();
