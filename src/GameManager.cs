@@ -182,6 +182,8 @@ public class GameManager : MonoBehaviour
         save.GameSave.CompletedGames++;
         save.AchievementsProgression.UpdateAchievement("runs_completed");
         save.AchievementsProgression.UpdateAchievement("best_score", (int)save.HighScore.Value, true);
+        LeaderboardDefinition board = HyperCubeSettings.Instance.Leaderboard;
+        SocialPlatformsManager.Instance.SubmitScore(score, Application.platform == RuntimePlatform.IPhonePlayer ? board.AppleId : board.AndroidId);
         HyperCubePlatform.Instance.SaveGame(true);
         GameView._scoreCardScript.Show(score, save.HighScore.Value);
     }

@@ -12,6 +12,7 @@ public class HyperCubeSettings
     public string IronSourceAndroidAppKey;
     public string BannerId;
     public bool DisableGPGSAutoSignIn;
+    public LeaderboardDefinition Leaderboard;
 
     /// <summary>
     /// "RRGGBB" without '#'.

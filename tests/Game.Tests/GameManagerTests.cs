@@ -144,6 +144,18 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AFinishedRunsScoreIsReportedToTheGamesLeaderboard()
+        {
+            GameManager game = Boot();
+            game.StartaNewGame();
+            Host.Run(2f);
+
+            string end = Output(() => game.InitiateGameEnd());
+
+            Assert.Contains("Social: score " + game.GameView.GamePlay.Score + " reported to leaderboard_best_score", end);
+        }
+
+        [Fact]
         public void AnAchievementCompletedInARunIsReportedAgainAfterANewBoot()
         {
             GameManager game = Boot();
