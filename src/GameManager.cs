@@ -201,9 +201,37 @@ public class GameManager : MonoBehaviour
         {
             HyperCubePlatform.Instance.SaveGame(false);
         }
+        bool afterRun = GameView.gameObject.activeSelf;
         HideScreens();
         GameView.gameObject.SetActive(false);
         MenuController.gameObject.SetActive(true);
+        if (afterRun)
+        {
+            ShowDuePopup();
+        }
+    }
+
+    /// <summary>
+    /// One popup at a time: the rating popup while this version is not rated and RatingDelayHours
+    /// have passed since it was installed, else the notifications request while the player has not
+    /// answered yes and RequestNotifsDelayHours have passed since the last ask (or the install).
+    /// </summary>
+    private void ShowDuePopup()
+    {
+        LocalRegistry registry = LocalRegistryManager.GetLocalRegistry();
+        if (registry.LastRatedVersion != registry.LastPlayedVersion
+            && (DateTime.Now - registry.VersionInstallDate).TotalHours >= registry.Config.RatingDelayHours
+            && HyperCubeCanvas.Instance.DisplayRatingPopup((shown, rewarded) => { }))
+        {
+            return;
+        }
+        SettingModel settings = UserSettings.Instance.CurrentSettings;
+        DateTime asked = settings.LastTimeAskedForNotifs == DateTime.MinValue ? registry.InstallDate : settings.LastTimeAskedForNotifs;
+        if (settings.RequestStatus != RequestNotificationsStatus.AnsweredYes
+            && (DateTime.Now - asked).TotalHours >= registry.Config.RequestNotifsDelayHours)
+        {
+            HyperCubeCanvas.Instance.DisplayRequestNotifications(null);
+        }
     }
 
     public void ChangeLanguageTo(string languageCode)

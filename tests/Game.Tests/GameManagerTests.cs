@@ -167,6 +167,46 @@ namespace Game.Tests
             Assert.Contains("Social: achievement achievement_first_run progress 100", reboot);
         }
 
+        static void PlayARunAndGoHome(GameManager game)
+        {
+            game.StartaNewGame();
+            game.InitiateGameEnd();
+            game.GameView._scoreCardScript.OnHomeClicked();
+        }
+
+        [Fact]
+        public void TheRatingPopupShowsOnTheWayHomeFromARunOnlyOnceItsDelayHasPassed()
+        {
+            LocalRegistryManager.EraseRegistry();
+            GameManager game = Boot();
+            LocalRegistry registry = LocalRegistryManager.GetLocalRegistry();
+            PlayARunAndGoHome(game);
+            Assert.False(HyperCubeCanvas.Instance.RatingPopup.activeSelf);
+
+            registry.VersionInstallDate = DateTime.Now.AddHours(-registry.Config.RatingDelayHours);
+            PlayARunAndGoHome(game);
+
+            Assert.True(HyperCubeCanvas.Instance.RatingPopup.activeSelf);
+        }
+
+        [Fact]
+        public void TheNotificationsRequestShowsOnTheWayHomeFromARunOnlyOnceItsDelayHasPassed()
+        {
+            LocalRegistryManager.EraseRegistry();
+            GameManager game = Boot();
+            LocalRegistry registry = LocalRegistryManager.GetLocalRegistry();
+            registry.LastRatedVersion = registry.LastPlayedVersion;
+            UserSettings.Instance.ResetSave();
+            PlayARunAndGoHome(game);
+            Assert.False(HyperCubeCanvas.Instance.ReqNotificationsPopup.activeSelf);
+
+            HyperCubePlatform.Instance.SetRequestForNotificationsStatus(RequestNotificationsStatus.AnsweredNo);
+            UserSettings.Instance.CurrentSettings.LastTimeAskedForNotifs = DateTime.Now.AddHours(-registry.Config.RequestNotifsDelayHours);
+            PlayARunAndGoHome(game);
+
+            Assert.True(HyperCubeCanvas.Instance.ReqNotificationsPopup.activeSelf);
+        }
+
         [Fact]
         public void LanguageChangeRelocalizesTheHomeMenuAndTheLanguageList()
         {
