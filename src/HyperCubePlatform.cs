@@ -79,14 +79,22 @@ public class HyperCubePlatform
             callback(false);
             return;
         }
-        AdsMediationManager.Instance.DisplayInterstitial(placementId, displayed =>
+        AdWarmupCallback shown = displayed =>
         {
             if (displayed)
             {
                 RecordAdDisplay(placementId, true, false);
             }
             callback(displayed);
-        });
+        };
+        // The cross-promo, while its own space is active and its image is loaded, takes the
+        // interstitial's place.
+        if (IsAdSpaceActive(LocalRegistryManager.GetLocalRegistry().Config.CrossPromoAdStrategy) && HyperCubeCanvas.Instance.IsCrossPromoAvailible)
+        {
+            HyperCubeCanvas.Instance.DisplayCrossPromo(shown.Invoke);
+            return;
+        }
+        AdsMediationManager.Instance.DisplayInterstitial(placementId, shown);
     }
 
     /// <summary>

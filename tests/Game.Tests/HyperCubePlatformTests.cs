@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
+using Game.Tests.Slips;
 using Xunit;
 
 namespace Game.Tests
@@ -33,6 +35,23 @@ namespace Game.Tests
             Assert.Equal(new[] { true, false, false }, shown);
             Assert.Equal(10, registry.LastInterstitialAdIdx);
             Assert.NotEqual(DateTime.MinValue, registry.GetLastAdDisplayDate("TestSpace"));
+        }
+
+        [Fact]
+        public void TheCrossPromoTakesThePlayInterstitialsPlaceAndItsCloseStartsTheRun()
+        {
+            GameManager game = GameManagerTests.Boot();
+            SlipScene.Write(Path.Combine(UnityEngine.Application.persistentDataPath, "Content", "promo.png"), SlipScene.Png(690, 460));
+            HyperCubeCanvas.Instance.InitCrossPromo("promo.png", "https://example.com/game");
+            LocalRegistryManager.GetLocalRegistry().Config.AdsStrategies = new List<AdsStrategy> { new AdsStrategy { AdSpace = "*" } };
+            UnityEngine.Host.Run(1f);
+
+            game.MenuController.StartNewGame();
+            Assert.True(HyperCubeCanvas.Instance.CrossPromoPopup.activeSelf);
+            Assert.False(game.GameView.gameObject.activeSelf);
+            HyperCubeCanvas.Instance.OnCrossPromoClosedClicked();
+
+            Assert.True(game.GameView.gameObject.activeSelf);
         }
     }
 }
