@@ -98,10 +98,21 @@ public class GameManager : MonoBehaviour
     private void OnBackendInitialized(object param)
     {
         AdsMediationManager.Instance.Initialize();
-        SocialPlatformsManager.Instance.Init();
+        SocialPlatformsManager.Instance.Init(OnSocialSignIn);
         InitLanguageList();
         LoadingScreen.SetActive(false);
         MenuController.gameObject.SetActive(true);
+    }
+
+    /// <summary>
+    /// Achievements completed earlier are reported again to the platform signed in to.
+    /// </summary>
+    private void OnSocialSignIn(object signedIn)
+    {
+        if ((bool)signedIn)
+        {
+            GetCurrentSave().AchievementsProgression.RefreshAchievementsComplitionOnSocialPlatforms();
+        }
     }
 
     public HyperCubeGameSaveContainer GetCurrentSave()
@@ -172,6 +183,8 @@ public class GameManager : MonoBehaviour
         save.GameSave.CompletedGames++;
         save.AchievementsProgression.UpdateAchievement("runs_completed");
         save.AchievementsProgression.UpdateAchievement("best_score", (int)save.HighScore.Value, true);
+        LeaderboardDefinition board = HyperCubeSettings.Instance.Leaderboard;
+        SocialPlatformsManager.Instance.SubmitScore(score, Application.platform == RuntimePlatform.IPhonePlayer ? board.AppleId : board.AndroidId);
         HyperCubePlatform.Instance.SaveGame(true);
         GameView._scoreCardScript.Show(score, save.HighScore.Value);
     }
@@ -189,9 +202,37 @@ public class GameManager : MonoBehaviour
         {
             HyperCubePlatform.Instance.SaveGame(false);
         }
+        bool afterRun = GameView.gameObject.activeSelf;
         HideScreens();
         GameView.gameObject.SetActive(false);
         MenuController.gameObject.SetActive(true);
+        if (afterRun)
+        {
+            ShowDuePopup();
+        }
+    }
+
+    /// <summary>
+    /// One popup at a time: the rating popup while this version is not rated and RatingDelayHours
+    /// have passed since it was installed, else the notifications request while the player has not
+    /// answered yes and RequestNotifsDelayHours have passed since the last ask (or the install).
+    /// </summary>
+    private void ShowDuePopup()
+    {
+        LocalRegistry registry = LocalRegistryManager.GetLocalRegistry();
+        if (registry.LastRatedVersion != registry.LastPlayedVersion
+            && (DateTime.Now - registry.VersionInstallDate).TotalHours >= registry.Config.RatingDelayHours
+            && HyperCubeCanvas.Instance.DisplayRatingPopup((shown, rewarded) => { }))
+        {
+            return;
+        }
+        SettingModel settings = UserSettings.Instance.CurrentSettings;
+        DateTime asked = settings.LastTimeAskedForNotifs == DateTime.MinValue ? registry.InstallDate : settings.LastTimeAskedForNotifs;
+        if (settings.RequestStatus != RequestNotificationsStatus.AnsweredYes
+            && (DateTime.Now - asked).TotalHours >= registry.Config.RequestNotifsDelayHours)
+        {
+            HyperCubeCanvas.Instance.DisplayRequestNotifications(null);
+        }
     }
 
     public void ChangeLanguageTo(string languageCode)

@@ -24,12 +24,17 @@ namespace Game.Tests
         /// </summary>
         internal static void StartProgram(string saveName)
         {
+            StartProgramOn(Path.Combine(Path.GetTempPath(), saveName + "-" + Guid.NewGuid().ToString("N")));
+        }
+
+        static void StartProgramOn(string dataDir)
+        {
             if (ServerCommandManager.Instance.IsCommandRunning)
             {
                 ServerCommandManager.Instance.AbortCurrentCommand();
             }
             Host.Reset();
-            Program.Start(new[] { "--data", Path.Combine(Path.GetTempPath(), saveName + "-" + Guid.NewGuid().ToString("N")) });
+            Program.Start(new[] { "--data", dataDir });
         }
 
         internal static GameManager Boot()
@@ -40,12 +45,45 @@ namespace Game.Tests
             HyperCubeSettings.Instance.BackendURL = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
             probe.Stop();
             HyperCubeSaveManager.Instance.ResetSave();
+            return WaitForHomeMenu();
+        }
+
+        /// <summary>
+        /// The program started again on the save of the last boot: a new session.
+        /// </summary>
+        internal static GameManager Reboot()
+        {
+            StartProgramOn(Application.persistentDataPath);
+            return WaitForHomeMenu();
+        }
+
+        static GameManager WaitForHomeMenu()
+        {
             for (float t = 0f; t < 20f && !GameManager.Instance.MenuController.gameObject.activeSelf; t += Frame)
             {
                 Host.Step(Frame);
             }
             Assert.True(GameManager.Instance.MenuController.gameObject.activeSelf);
             return GameManager.Instance;
+        }
+
+        /// <summary>
+        /// What the program prints while the action runs.
+        /// </summary>
+        internal static string Output(Action action)
+        {
+            TextWriter console = Host.Output;
+            StringWriter output = new StringWriter();
+            Host.Output = output;
+            try
+            {
+                action();
+            }
+            finally
+            {
+                Host.Output = console;
+            }
+            return output.ToString();
         }
 
         [Fact]
@@ -104,6 +142,70 @@ namespace Game.Tests
             Assert.False(popup.gameObject.activeInHierarchy);
             Assert.True(runGoesOn);
             Assert.False(game.GameView._scoreCardScript.gameObject.activeInHierarchy);
+        }
+
+        [Fact]
+        public void AFinishedRunsScoreIsReportedToTheGamesLeaderboard()
+        {
+            GameManager game = Boot();
+            game.StartaNewGame();
+            Host.Run(2f);
+
+            string end = Output(() => game.InitiateGameEnd());
+
+            Assert.Contains("Social: score " + game.GameView.GamePlay.Score + " reported to leaderboard_best_score", end);
+        }
+
+        [Fact]
+        public void AnAchievementCompletedInARunIsReportedAgainAfterANewBoot()
+        {
+            GameManager game = Boot();
+            game.StartaNewGame();
+            game.InitiateGameEnd();
+
+            string reboot = Output(() => Reboot());
+
+            Assert.Contains("Social: achievement achievement_first_run progress 100", reboot);
+        }
+
+        static void PlayARunAndGoHome(GameManager game)
+        {
+            game.StartaNewGame();
+            game.InitiateGameEnd();
+            game.GameView._scoreCardScript.OnHomeClicked();
+        }
+
+        [Fact]
+        public void TheRatingPopupShowsOnTheWayHomeFromARunOnlyOnceItsDelayHasPassed()
+        {
+            LocalRegistryManager.EraseRegistry();
+            GameManager game = Boot();
+            LocalRegistry registry = LocalRegistryManager.GetLocalRegistry();
+            PlayARunAndGoHome(game);
+            Assert.False(HyperCubeCanvas.Instance.RatingPopup.activeSelf);
+
+            registry.VersionInstallDate = DateTime.Now.AddHours(-registry.Config.RatingDelayHours);
+            PlayARunAndGoHome(game);
+
+            Assert.True(HyperCubeCanvas.Instance.RatingPopup.activeSelf);
+        }
+
+        [Fact]
+        public void TheNotificationsRequestShowsOnTheWayHomeFromARunOnlyOnceItsDelayHasPassed()
+        {
+            LocalRegistryManager.EraseRegistry();
+            GameManager game = Boot();
+            LocalRegistry registry = LocalRegistryManager.GetLocalRegistry();
+            registry.LastRatedVersion = registry.LastPlayedVersion;
+            UserSettings.Instance.ResetSave();
+            PlayARunAndGoHome(game);
+            Assert.False(HyperCubeCanvas.Instance.ReqNotificationsPopup.activeSelf);
+
+            HyperCubePlatform.Instance.SetRequestForNotificationsStatus(RequestNotificationsStatus.AnsweredNo);
+            UserSettings.Instance.CurrentSettings.LastTimeAskedForNotifs = DateTime.Now.AddHours(-registry.Config.RequestNotifsDelayHours);
+            PlayARunAndGoHome(game);
+
+            Assert.True(HyperCubeCanvas.Instance.ReqNotificationsPopup.activeSelf);
         }
 
         [Fact]
