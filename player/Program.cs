@@ -113,8 +113,8 @@ public static class Program
                 Steps(2);
                 break;
             case "click":
-                Click(arg);
-                Steps(2);
+                Host.Step(FrameTime, () => Click(arg));
+                Steps(1);
                 break;
             case "console":
                 DebugConsole.RunCommand(arg);

@@ -102,7 +102,8 @@ namespace UnityEngine
             }
         }
 
-        public static void Step(float deltaTime)
+        // `input` runs inside the frame after its Start pass, as Unity's event system delivers a click.
+        public static void Step(float deltaTime, Action input = null)
         {
             Time.Advance(deltaTime);
             Input.NextFrame();
@@ -135,12 +136,17 @@ namespace UnityEngine
                     }
                 }
             }
+            if (input != null)
+            {
+                input();
+            }
             while (Time._fixedTime + Time.fixedDeltaTime <= Time.time)
             {
                 Time._fixedTime += Time.fixedDeltaTime;
                 Broadcast(behaviours, "FixedUpdate", null);
             }
-            Broadcast(behaviours, "Update", null);
+            // A behaviour switched on during this pass gets its first Update next frame, as in Unity.
+            Broadcast(Array.FindAll(behaviours, mb => mb._live && mb._started), "Update", null);
             RunInvokes();
             RunCoroutines();
             foreach (Animator animator in _animators.ToArray())

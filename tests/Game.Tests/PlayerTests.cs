@@ -22,27 +22,35 @@ namespace Game.Tests
             return blocks[n + 1].Split('\n').TakeWhile(l => !l.StartsWith("> ")).Select(l => l.Trim()).Where(l => l.Length > 0).ToArray();
         }
 
-        [Fact]
-        public void BootsToTheHomeMenuAndARunPlayedFromItEndsOnTheContinueOfferThenTheScoreCard()
+        /// <summary>
+        /// Runs the commands as from standard input and gives what they printed.
+        /// </summary>
+        static string Play(string commands)
         {
             TextWriter console = Host.Output;
             StringWriter output = new StringWriter();
             Host.Output = output;
             try
             {
-                GameManagerTests.StartProgram("player-tests");
-                // Boot: the backend answers or times out (8 s), then the home menu.
-                Program.RunCommands(new StringReader("wait 10\nscreen\n"));
-                // The first launch's tutorial run stops at each danger until a tap.
-                GameManager.Instance.TutorialModeIsOn = false;
-                UnityEngine.Random.InitState(5);
-                Program.RunCommands(new StringReader("click Play\nwait 1\nscreen\nwait 40\nscreen\nclick ContinueCancel\nwait 2\nscreen\nquit\nscreen\n"));
+                Program.RunCommands(new StringReader(commands));
             }
             finally
             {
                 Host.Output = console;
             }
-            string text = output.ToString();
+            return output.ToString();
+        }
+
+        [Fact]
+        public void BootsToTheHomeMenuAndARunPlayedFromItEndsOnTheContinueOfferThenTheScoreCard()
+        {
+            GameManagerTests.StartProgram("player-tests");
+            // Boot: the backend answers or times out (8 s), then the home menu.
+            string text = Play("wait 10\nscreen\n");
+            // The first launch's tutorial run stops at each danger until a tap.
+            GameManager.Instance.TutorialModeIsOn = false;
+            UnityEngine.Random.InitState(5);
+            text += Play("click Play\nwait 1\nscreen\nwait 40\nscreen\nclick ContinueCancel\nwait 2\nscreen\nquit\nscreen\n");
 
             Assert.Contains(ScreenAt(text, 0), l => l.StartsWith("[HomeMenu]") && l.Contains("(Play "));
             Assert.Contains(ScreenAt(text, 1), l => l.StartsWith("[GameView] Score \"0\""));
@@ -54,6 +62,19 @@ namespace Game.Tests
             Assert.Contains(ScreenAt(text, 3), l => l.StartsWith("[ScoreCard]") && l.Contains("| Score \"" + score + "\""));
             // Nothing after quit runs.
             Assert.Equal(4, Regex.Matches(text, "> screen").Count);
+        }
+
+        [Fact]
+        public void EscapeOnTheHomeMenuOpensTheExitPopupEachTimeAndExitNoClosesIt()
+        {
+            GameManagerTests.Boot();
+
+            string text = Play("key Escape\nscreen\nclick ExitNo\nscreen\nwait 2\nkey Escape\nscreen\nkey Escape\nwait 2\nkey Escape\nscreen\n");
+
+            Assert.Contains(ScreenAt(text, 0), l => l.StartsWith("[ExitgamePopup]"));
+            Assert.DoesNotContain(ScreenAt(text, 1), l => l.StartsWith("[ExitgamePopup]"));
+            Assert.Contains(ScreenAt(text, 2), l => l.StartsWith("[ExitgamePopup]"));
+            Assert.Contains(ScreenAt(text, 3), l => l.StartsWith("[ExitgamePopup]"));
         }
     }
 }
