@@ -116,6 +116,24 @@ public static class Program
                 Host.Step(FrameTime, () => Click(arg));
                 Steps(1);
                 break;
+            case "app":
+                // As a phone sends the app to the background and brings it back.
+                if (arg != "pause" && arg != "resume")
+                {
+                    goto default;
+                }
+                bool background = arg == "pause";
+                if (background)
+                {
+                    Host.SendApplicationFocus(false);
+                }
+                Host.SendApplicationPause(background);
+                if (!background)
+                {
+                    Host.SendApplicationFocus(true);
+                }
+                Steps(2);
+                break;
             case "console":
                 DebugConsole.RunCommand(arg);
                 Steps(2);
@@ -124,7 +142,7 @@ public static class Program
                 Host.Output.Write(DescribeScreen());
                 break;
             default:
-                Host.Output.WriteLine("unknown command: " + line + " (wait S, tap, key NAME, click NAME, console COMMAND ARGS, screen, quit)");
+                Host.Output.WriteLine("unknown command: " + line + " (wait S, tap, key NAME, click NAME, app pause|resume, console COMMAND ARGS, screen, quit)");
                 break;
         }
         return true;

@@ -19,7 +19,8 @@ namespace Game.Tests
         /// <summary>
         /// A fresh scene as the player builds it, with its own save folder. An earlier test's backend
         /// command still in flight (its timeout went with the old scene) would make this boot's
-        /// Initialize throw "already running", so it is aborted first.
+        /// Initialize throw "already running", so it is aborted first; the pools (holding the old
+        /// scene's prefabs) are emptied and the flag of a popup it left open is cleared.
         /// </summary>
         internal static void StartProgram(string saveName)
         {
@@ -27,6 +28,8 @@ namespace Game.Tests
             {
                 ServerCommandManager.Instance.AbortCurrentCommand();
             }
+            PoolManager.Instance.DestroyAll();
+            MonoBehaviourPopup.APopIsDisplayed = false;
             Host.Reset();
             Program.Start(new[] { "--data", Path.Combine(Path.GetTempPath(), saveName + "-" + Guid.NewGuid().ToString("N")) });
         }

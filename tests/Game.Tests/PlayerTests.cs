@@ -76,5 +76,21 @@ namespace Game.Tests
             Assert.Contains(ScreenAt(text, 2), l => l.StartsWith("[ExitgamePopup]"));
             Assert.Contains(ScreenAt(text, 3), l => l.StartsWith("[ExitgamePopup]"));
         }
+
+        [Fact]
+        public void AppToTheBackgroundDuringARunPausesItAndResumeGoesOn()
+        {
+            GameManagerTests.Boot().TutorialModeIsOn = false;
+            UnityEngine.Random.InitState(5);
+
+            string text = Play("click Play\nwait 1\napp pause\nscreen\nwait 5\nscreen\napp resume\nclick Resume\nwait 20\n");
+
+            // Unpaused, this run ends on its first danger within 3 s.
+            int resumed = text.IndexOf("> app resume");
+            Assert.Contains(ScreenAt(text, 0), l => l.StartsWith("[PausePopup]"));
+            Assert.Contains(ScreenAt(text, 0).Single(l => l.StartsWith("[GameView] Score")), ScreenAt(text, 1));
+            Assert.DoesNotContain("Run ended", text.Substring(0, resumed));
+            Assert.Contains("Run ended", text.Substring(resumed));
+        }
     }
 }
