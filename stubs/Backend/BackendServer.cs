@@ -1,6 +1,6 @@
 // Stand-in for the game's backend server: answers the game's signed commands (Initialize, Sync, InAppValidation)
-// on 127.0.0.1, keeping accounts and saves in memory. Written from the game's callers (ServerCommandManager,
-// GameCommandManager, InAppManager).
+// on 127.0.0.1, keeping accounts and saves in memory; sends the config it was started with and gives its coupon.
+// Written from the game's callers (ServerCommandManager, GameCommandManager, InAppManager).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -29,10 +29,29 @@ public class BackendServer
     private volatile bool _stopped;
     private long _lastId;
 
+    // Sent with every answer as the game's config (GameConfig JSON; null sends none).
+    public JObject Config;
+
+    // Coins given at Initialize to each account whose game has not recorded this coupon's RDC stamp yet (0 gives none).
+    public long CouponValue;
+    private readonly long _couponStamp = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+
+    // Arguments: PORT [--config FILE] [--coupon N]
     public static void Main(string[] args)
     {
         int port = args.Length > 0 ? int.Parse(args[0]) : 8642;
-        new BackendServer().Start(port);
+        BackendServer server = new BackendServer();
+        int option = Array.IndexOf(args, "--config");
+        if (option >= 0)
+        {
+            server.Config = JObject.Parse(File.ReadAllText(args[option + 1]));
+        }
+        option = Array.IndexOf(args, "--coupon");
+        if (option >= 0)
+        {
+            server.CouponValue = long.Parse(args[option + 1]);
+        }
+        server.Start(port);
         Console.WriteLine("Backend stand-in listening on http://127.0.0.1:" + port + "/ (Ctrl+C stops it)");
         Thread.Sleep(Timeout.Infinite);
     }
@@ -96,11 +115,17 @@ public class BackendServer
         {
             case "Initialize":
                 bool newerSave = account.Save != null && Stamp(account.Save["stamp"]) > Stamp(param["stamp"]);
-                Console.WriteLine("Initialize: user " + account.UserId + ", game's stamp " + Stamp(param["stamp"]) + (newerSave ? ", sends its newer save" : ""));
+                JObject coupon = null;
+                if (CouponValue > 0 && Stamp(param["rdcs"]) < _couponStamp)
+                {
+                    coupon = new JObject { ["rdcStamp"] = _couponStamp, ["couponValue"] = CouponValue };
+                }
+                Console.WriteLine("Initialize: user " + account.UserId + ", game's stamp " + Stamp(param["stamp"]) + (newerSave ? ", sends its newer save" : "") + (coupon != null ? ", gives a coupon of " + CouponValue : ""));
                 return Reply(new JObject
                 {
                     ["account"] = new JObject { ["userId"] = account.UserId, ["deviceId"] = account.DeviceId, ["playerSaveId"] = account.PlayerSaveId },
                     ["gameSave"] = newerSave ? account.Save : null,
+                    ["coupon"] = coupon,
                 }, null);
             case "Sync":
                 long gameStamp = Stamp(param["stamp"]);
@@ -138,9 +163,9 @@ public class BackendServer
     }
 
     // CommandJSONResponse {data, hash, error}; data is the GameCommandResult<T> JSON, signed as the game checks it.
-    private static string Reply(JToken response, string error)
+    private string Reply(JToken response, string error)
     {
-        string data = error == null ? new JObject { ["response"] = response, ["channel"] = 0 }.ToString(Formatting.None) : string.Empty;
+        string data = error == null ? new JObject { ["response"] = response, ["channel"] = 0, ["config"] = Config }.ToString(Formatting.None) : string.Empty;
         return new JObject
         {
             ["data"] = data,

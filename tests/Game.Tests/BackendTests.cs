@@ -4,6 +4,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading.Tasks;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -38,11 +39,12 @@ namespace Game.Tests
             return port;
         }
 
-        // A fresh scene and registry, the game's BackendURL pointed at the port, then `seconds` of boot.
+        // A fresh scene, registry and save, the game's BackendURL pointed at the port, then `seconds` of boot.
         void Boot(float seconds = 3f)
         {
             GameManagerTests.StartProgram("backend-tests");
             LocalRegistryManager.EraseRegistry();
+            HyperCubeSaveManager.Instance.ResetSave();
             HyperCubeSettings.Instance.BackendURL = "http://127.0.0.1:" + _port + "/";
             Host.Run(seconds);
         }
@@ -77,6 +79,20 @@ namespace Game.Tests
 
             Assert.Equal(before + 1, (long)HyperCubeSaveManager.Instance.GameSaveContainer.Stamp);
             Assert.True(called);
+        }
+
+        [Fact]
+        public void ConfigWithANewerVersionShowsTheUpdatePopupAndTheCouponIsAddedOnce()
+        {
+            _server.Config = JObject.Parse("{\"lastestGameVersion\": \"1.1.0\", \"promptUpdatePopup\": true, \"updateUrl\": \"market://details?id=example.runner\"}");
+            _server.CouponValue = 50;
+
+            Boot();
+            HyperCubeServerManager.Instance.InitializeBackend(null);
+            Host.Run(1f);
+
+            Assert.True(HyperCubeCanvas.Instance.UpdatePopup.activeSelf);
+            Assert.Equal(50L, HyperCubeSaveManager.Instance.GameSaveContainer.CurrencyAmount.Value);
         }
 
         [Fact]
