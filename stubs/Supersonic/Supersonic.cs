@@ -1,6 +1,7 @@
 // Stand-in for the Supersonic (old ironSource) ads plugin, outside code, global namespace: init succeeds, a rewarded
-// video is always available and an interstitial loads and shows; the SDK's events come on the next frames, one a
-// frame, as the device plugin would send them. Written from the game's callers.
+// video is always available and plays for VideoSeconds of game time unless the back key (Escape) closes it first,
+// and an interstitial loads and shows; the SDK's events come on the next frames, one a frame, as the device plugin
+// would send them. Written from the game's callers.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -9,6 +10,8 @@ public sealed class Supersonic
 {
     private static readonly Supersonic _agent = new Supersonic();
     private static readonly Queue<Action> _pending = new Queue<Action>();
+    private const float VideoSeconds = 1f;
+    private static float _videoEnd;
 
     private bool _rewardedVideoReady;
     private bool _interstitialInitialized;
@@ -66,12 +69,32 @@ public sealed class Supersonic
             Later(() => SupersonicEvents.RaiseRewardedVideoShowFail(new SupersonicError(509, "No ads to show")));
             return;
         }
-        Host.Notice("Supersonic: rewarded video shown (" + placementName + ")");
+        Host.Notice("Supersonic: rewarded video shown (" + placementName + "), " + VideoSeconds + " s; Escape closes it");
         Later(SupersonicEvents.RaiseRewardedVideoAdOpened);
-        Later(SupersonicEvents.RaiseVideoStart);
-        Later(SupersonicEvents.RaiseVideoEnd);
-        Later(() => SupersonicEvents.RaiseRewardedVideoAdRewarded(new SupersonicPlacement()));
-        Later(SupersonicEvents.RaiseRewardedVideoAdClosed);
+        Later(() =>
+        {
+            SupersonicEvents.RaiseVideoStart();
+            _videoEnd = Time.time + VideoSeconds;
+            Host.OnFrame += PlayVideo;
+        });
+    }
+
+    // A frame of the playing video, before the game's scripts: it takes the back key, which closes it unrewarded.
+    private static void PlayVideo()
+    {
+        if (Input.TakeKey(KeyCode.Escape))
+        {
+            Host.OnFrame -= PlayVideo;
+            Host.Notice("Supersonic: rewarded video closed before its end, not rewarded");
+            Later(SupersonicEvents.RaiseRewardedVideoAdClosed);
+        }
+        else if (Time.time >= _videoEnd)
+        {
+            Host.OnFrame -= PlayVideo;
+            Later(SupersonicEvents.RaiseVideoEnd);
+            Later(() => SupersonicEvents.RaiseRewardedVideoAdRewarded(new SupersonicPlacement()));
+            Later(SupersonicEvents.RaiseRewardedVideoAdClosed);
+        }
     }
 
     public void loadInterstitial()

@@ -60,6 +60,21 @@ namespace UnityEngine
             _queue.Enqueue(new FrameInput { MouseUp = tap, KeyUp = key });
         }
 
+        // The stand-in's own: a device overlay (a playing ad) takes the key from this frame; true when it is released.
+        internal static bool TakeKey(KeyCode key)
+        {
+            if (_current.KeyDown == key)
+            {
+                _current.KeyDown = KeyCode.None;
+            }
+            if (_current.KeyUp != key)
+            {
+                return false;
+            }
+            _current.KeyUp = KeyCode.None;
+            return true;
+        }
+
         internal static void NextFrame()
         {
             _current = _queue.Count > 0 ? _queue.Dequeue() : new FrameInput();

@@ -92,5 +92,17 @@ namespace Game.Tests
             Assert.DoesNotContain("Run ended", text.Substring(0, resumed));
             Assert.Contains("Run ended", text.Substring(resumed));
         }
+
+        [Fact]
+        public void AContinueVideoClosedBeforeItsEndShowsTheCancelMessageThenTheScoreCard()
+        {
+            GameManagerTests.Boot().TutorialModeIsOn = false;
+            UnityEngine.Random.InitState(5);
+
+            string text = Play("click Play\nwait 5\nclick ContinueVideo\nwait 0.5\nkey Escape\nwait 1\nscreen\nclick MessageOk\nwait 3\nscreen\n");
+
+            Assert.Contains(ScreenAt(text, 0), l => l.StartsWith("[MessagePopup]"));
+            Assert.Contains(ScreenAt(text, 1), l => l.StartsWith("[ScoreCard]"));
+        }
     }
 }
