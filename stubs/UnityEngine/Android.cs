@@ -1,7 +1,9 @@
 // Stand-in for UnityEngine (Unity engine core): the Android JNI bridge of a device with no Java side. It never throws;
-// GetStatic of an object gives a fresh object, GetLanguageCode gives Host.DeviceLanguageCode, every other field read or
-// call gives the type's default.
+// each call prints one notice line (class, method, arguments); GetStatic of an object gives a fresh object,
+// GetLanguageCode gives Host.DeviceLanguageCode, every other field read or call gives the type's default.
 using System;
+using System.Globalization;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -14,13 +16,18 @@ namespace UnityEngine
             _className = className;
         }
 
-        public void Call(string methodName, params object[] args) { }
+        public void Call(string methodName, params object[] args) { Trace(methodName, args); }
         public T Call<T>(string methodName, params object[] args)
         {
+            Trace(methodName, args);
             return methodName == "GetLanguageCode" ? (T)(object)Host.DeviceLanguageCode : default(T);
         }
-        public void CallStatic(string methodName, params object[] args) { }
-        public T CallStatic<T>(string methodName, params object[] args) { return default(T); }
+        public void CallStatic(string methodName, params object[] args) { Trace(methodName, args); }
+        public T CallStatic<T>(string methodName, params object[] args)
+        {
+            Trace(methodName, args);
+            return default(T);
+        }
 
         public T GetStatic<T>(string fieldName)
         {
@@ -32,6 +39,29 @@ namespace UnityEngine
         }
 
         public void Dispose() { }
+
+        private void Trace(string methodName, object[] args)
+        {
+            Host.Notice("Android: " + _className + "." + methodName + "(" + string.Join(", ", (args ?? new object[0]).Select(Describe)) + ")");
+        }
+
+        private static string Describe(object arg)
+        {
+            if (arg == null || arg is bool)
+            {
+                return arg == null ? "null" : arg.ToString().ToLowerInvariant();
+            }
+            if (arg is string)
+            {
+                return "\"" + arg + "\"";
+            }
+            if (arg is Array)
+            {
+                return "[" + string.Join(", ", ((Array)arg).Cast<object>().Select(Describe)) + "]";
+            }
+            AndroidJavaObject javaObject = arg as AndroidJavaObject;
+            return javaObject != null ? javaObject._className : Convert.ToString(arg, CultureInfo.InvariantCulture);
+        }
     }
 
     public class AndroidJavaClass : AndroidJavaObject
