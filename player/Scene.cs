@@ -206,6 +206,7 @@ public static class Scene
         view.ScoreDisplayer = Ui("ScoreDisplayer", viewObject.transform);
         view.GamePlay.ScoreText = Label(view.ScoreDisplayer.transform, "Score", null);
         view.FPSDisplay = Label(viewObject.transform, "FPS", null).gameObject;
+        view.FPSDisplay.AddComponent<FPSCounter>();
         view.FPSDisplay.SetActive(false);
         view._pauseButton = Btn(viewObject.transform, "Pause", "pause_button", view.Pause).gameObject;
 
