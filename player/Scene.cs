@@ -149,8 +149,9 @@ public static class Scene
         game.CoinShop = shop;
         Label(shopObject.transform, "Title", "coinshop_title");
         Btn(shopObject.transform, "CoinShopClose", "close_button", shop.Close);
+        // The offers of the saved config; a config from the backend may hold none.
         List<Button> offerButtons = new List<Button>();
-        foreach (Offer offer in LocalRegistryManager.GetLocalRegistry().Config.Offers)
+        foreach (Offer offer in LocalRegistryManager.GetLocalRegistry().Config.Offers ?? new List<Offer>())
         {
             if (offer.IsAnInApp && offer.Amount.Value > 0)
             {
