@@ -27,18 +27,7 @@ namespace Game.Tests
         /// </summary>
         static string Play(string commands)
         {
-            TextWriter console = Host.Output;
-            StringWriter output = new StringWriter();
-            Host.Output = output;
-            try
-            {
-                Program.RunCommands(new StringReader(commands));
-            }
-            finally
-            {
-                Host.Output = console;
-            }
-            return output.ToString();
+            return GameManagerTests.Output(() => Program.RunCommands(new StringReader(commands)));
         }
 
         [Fact]
