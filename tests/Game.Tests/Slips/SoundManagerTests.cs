@@ -12,7 +12,6 @@ namespace Game.Tests.Slips
         {
             const string click = "Sound/SoundFX/button_click";
             GameManagerTests.StartProgram("slips-sound");
-            PoolManager.Instance.DestroyAll();
             SoundManager.instance.ResetForReboot();
             try
             {
