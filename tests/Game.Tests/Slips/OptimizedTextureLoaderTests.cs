@@ -1,4 +1,3 @@
-using System.IO;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -12,8 +11,7 @@ namespace Game.Tests.Slips
         public void ReloadedSpriteKeepsItsPivot()
         {
             string dir = SlipScene.Begin();
-            SlipScene.Write(Path.Combine(dir, "Resources", "slip_half.bytes"), SlipScene.Png(400, 800));
-            Host.SetPaths(Path.Combine(dir, "Resources"), Path.Combine(dir, "save"), Path.Combine(dir, "StreamingAssets"));
+            SlipScene.PngResource(dir, "slip_half", 400, 800);
             GameObject screen = new GameObject("Screen");
             Image image = new GameObject("Picture", typeof(Image)).GetComponent<Image>();
             image.transform.SetParent(screen.transform, false);

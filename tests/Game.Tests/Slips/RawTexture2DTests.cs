@@ -1,4 +1,3 @@
-using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -11,8 +10,7 @@ namespace Game.Tests.Slips
         public void SizeComesFromTheRawPngData()
         {
             string dir = SlipScene.Begin();
-            SlipScene.Write(Path.Combine(dir, "Resources", "slip_raw_png.bytes"), SlipScene.Png(3, 2));
-            Host.SetPaths(Path.Combine(dir, "Resources"), Path.Combine(dir, "save"), Path.Combine(dir, "StreamingAssets"));
+            SlipScene.PngResource(dir, "slip_raw_png", 3, 2);
             RawTexture2D texture = new RawTexture2D { RawImageData = Resources.Load<TextAsset>("slip_raw_png") };
 
             Assert.Equal(3, texture.width);

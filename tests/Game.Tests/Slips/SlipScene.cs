@@ -31,6 +31,13 @@ namespace Game.Tests.Slips
             File.WriteAllBytes(path, bytes);
         }
 
+        // Points the scene's Resources at the test's folder, holding one PNG as the text asset `name`.
+        public static void PngResource(string dir, string name, int width, int height)
+        {
+            Write(Path.Combine(dir, "Resources", name + ".bytes"), Png(width, height));
+            Host.SetPaths(Path.Combine(dir, "Resources"), Path.Combine(dir, "save"), Path.Combine(dir, "StreamingAssets"));
+        }
+
         // A valid 8-bit grey PNG of the given size, all black.
         public static byte[] Png(int width, int height)
         {
