@@ -109,7 +109,7 @@ namespace Galrolin
 
 
             //alocate the words array
-            _words = new LexWord[scoresum];
+            _words = new LexWord[numwords];
 
             //Start the tree parsing
             int nodeAllocIdx = 0;
@@ -488,6 +488,10 @@ namespace Galrolin
                     w = RandomWordFromScore(mandatoryWord, mandatoryWord);
                 } else {
                     w = RandomWordFromScore(lowerScore,higherScore);
+                }
+
+                if (w == null) {
+                    continue;
                 }
 
                 // Letters are merged by keeping the highest count of each, so "TOOT" and "ROT"

@@ -24,7 +24,7 @@ namespace Game.Tests.Slips
             return (byte)(0xE0 | Letter(letter));
         }
 
-        private static LexIndex Lexicon(int[] points, int numNodes, int numWords, params byte[] tree)
+        private static LexIndex Lexicon(int[] points, int numNodes, int numWords, int scoreSum, params byte[] tree)
         {
             MemoryStream data = new MemoryStream();
             BinaryWriter writer = new BinaryWriter(data);
@@ -40,7 +40,7 @@ namespace Game.Tests.Slips
             writer.Write(numNodes);
             writer.Write(0);
             writer.Write(numWords);
-            writer.Write(numWords);
+            writer.Write(scoreSum);
             writer.Write(tree);
             writer.Flush();
             data.Position = 0;
@@ -64,7 +64,7 @@ namespace Game.Tests.Slips
         public void WordFromARunOfTwoNodesIsRebuilt()
         {
             Host.Reset();
-            LexIndex lexicon = Lexicon(Points(), 3, 1,
+            LexIndex lexicon = Lexicon(Points(), 3, 1, 1,
                 Letter('A'), Children(1),
                 Letter('B'), Letter('C'), Letter('D'), Letter('E'), Letter('F'), Letter('G'), WordEnd('Z'));
 
@@ -76,7 +76,7 @@ namespace Game.Tests.Slips
         public void HighestScoringWordIsFound()
         {
             Host.Reset();
-            LexIndex lexicon = Lexicon(Points(0, 1, 2, 3), 4, 3,
+            LexIndex lexicon = Lexicon(Points(0, 1, 2, 3), 4, 3, 3,
                 Letter('A'), Children(3),
                 WordEnd('B'), WordEnd('C'), WordEnd('D'));
 
@@ -88,11 +88,35 @@ namespace Game.Tests.Slips
         public void ExactMatchOnTheLastScoreIsFound()
         {
             Host.Reset();
-            LexIndex lexicon = Lexicon(Points(0, 1, 2), 3, 2,
+            LexIndex lexicon = Lexicon(Points(0, 1, 2), 3, 2, 2,
                 Letter('A'), Children(2),
                 WordEnd('B'), WordEnd('C'));
 
             Assert.Equal("C", lexicon.RandomWordFromScore(2, 2));
+        }
+
+        // 11: the word list holds the file's word count, not its score sum, so the top word still bounds the search.
+        [Fact]
+        public void WordsOfAFileWhoseScoreSumIsNotItsWordCountAreFound()
+        {
+            Host.Reset();
+            LexIndex lexicon = Lexicon(Points(0, 1, 2), 3, 2, 3,
+                Letter('A'), Children(2),
+                WordEnd('B'), WordEnd('C'));
+
+            Assert.Equal("C", lexicon.RandomWordFromScore(2, 2));
+        }
+
+        // 24: no word has the mandatory score, so that pick is skipped and the next one still gives its letters.
+        [Fact]
+        public void MandatoryScoreWithNoWordIsSkipped()
+        {
+            Host.Reset();
+            LexIndex lexicon = Lexicon(Points(0, 1), 2, 1, 1,
+                Letter('A'), Children(1),
+                WordEnd('B'));
+
+            Assert.Equal("B", lexicon.CombineWordsIntoLetters(10, 2, 1, 1, 3));
         }
     }
 }
