@@ -38,8 +38,10 @@ namespace Galrolin
         public void LoadFile(string file)
         {
             //Read the file with our word tree
-            BinaryReader brdr = new BinaryReader(new FileStream(file, FileMode.Open));
-            Load(brdr);
+            using (BinaryReader brdr = new BinaryReader(new FileStream(file, FileMode.Open)))
+            {
+                Load(brdr);
+            }
         }
 
         /// <summary>
