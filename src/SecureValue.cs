@@ -117,6 +117,9 @@ public class SecureValue<T> {
 	/// equal; reading Value on either side also runs the hash check.
 	/// </summary>
 	public static bool operator ==(SecureValue<T> a, SecureValue<T> b) {
+		if ((object)a == null || (object)b == null) {
+			return (object)a == (object)b;
+		}
 		return ((a.Value==null?"null":a.Value.ToString())==(b.Value==null?"null":b.Value.ToString()));
 	}
 
@@ -129,6 +132,9 @@ public class SecureValue<T> {
 	}
 
 	public static bool operator !=(SecureValue<T> a, SecureValue<T> b) {
+		if ((object)a == null || (object)b == null) {
+			return (object)a != (object)b;
+		}
 		return ((a.Value==null?"null":a.Value.ToString())!=(b.Value==null?"null":b.Value.ToString()));
 	}
 	
