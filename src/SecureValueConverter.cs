@@ -27,9 +27,9 @@ public class SecureValueConverter<T> : JsonConverter {
 				
 				// Get to the value 
 				reader.Read ();
-				// The raw token is cast straight to T, so JSON integers, which the reader yields
-				// as long, only load when T is long.
-				SecureValue<T> retVal = new SecureValue<T>((T)reader.Value);
+				// The raw token is converted to T, so JSON integers, which the reader yields as
+				// long, load into int and float holders too.
+				SecureValue<T> retVal = new SecureValue<T>((T)Convert.ChangeType(reader.Value, typeof(T), System.Globalization.CultureInfo.InvariantCulture));
 
 				reader.Read();
 				// Should be the ending value 
@@ -45,7 +45,7 @@ public class SecureValueConverter<T> : JsonConverter {
 				return new SecureValue<T>(default(T));
 			}
 			
-			return new SecureValue<T>((T)reader.Value);
+			return new SecureValue<T>((T)Convert.ChangeType(reader.Value, typeof(T), System.Globalization.CultureInfo.InvariantCulture));
 		} 
 		catch(Exception ex) {
 			Debug.Log(ex);
