@@ -330,7 +330,10 @@ public class LocalizationManager
             {
 
                 string keywordKey = match.Value.Substring(1);
-                int keywordPos = match.Index + match.Length;
+                // Earlier replacements change the text before this match only, so its place in
+                // localized is shifted by the change in length.
+                int matchIndex = match.Index + localized.Length - val.Length;
+                int keywordPos = matchIndex + match.Length;
 
                 // "$key{a,b}" passes a and b as format arguments to the text of key; ',' and ';'
                 // both separate them, and a trailing empty item is dropped.
@@ -359,7 +362,7 @@ public class LocalizationManager
 
                     // Keywords are now contained in the keywords list
 
-                    string currentLocalized = localized.Substring(0, match.Index + match.Length);
+                    string currentLocalized = localized.Substring(0, matchIndex + match.Length);
                     if (keywordPos + 1 < localized.Length)
                     {
                         currentLocalized += localized.Substring(keywordPos + 1);
