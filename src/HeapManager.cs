@@ -10,7 +10,7 @@ using System.Reflection;
 public static class HeapManager {
 	public static Dictionary<string, object> HeapRoots = new Dictionary<string, object>();
 
-	private static HashSet<int> _graphCheck = new HashSet<int>();
+	private static HashSet<object> _graphCheck = new HashSet<object>(ReferenceEqualityComparer.Instance);
 	private static Dictionary<Type, FieldInfo[]> _fieldsCache = new Dictionary<Type, FieldInfo[]>();
 
 	public static bool SimulateHack = false;
@@ -60,9 +60,9 @@ public static class HeapManager {
 			return null;
 		}
 		
-		// Visited set keyed on GetHashCode, so two distinct objects that share a hash are treated
-		// as one and the second is skipped.
-		if( !_graphCheck.Add(rootObject.GetHashCode())) {
+		// Visited set keyed on the object reference, so two distinct objects that share a hash
+		// are both scanned.
+		if( !_graphCheck.Add(rootObject)) {
 			return null;
 		}
 		
