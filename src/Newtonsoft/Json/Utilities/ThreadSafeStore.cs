@@ -42,8 +42,9 @@ namespace Newtonsoft.Json.Utilities
 			{
 				if (this._store == null)
 				{
-					this._store = new Dictionary<TKey, TValue>();
-					this._store[key] = value;
+					Dictionary<TKey, TValue> dictionary = new Dictionary<TKey, TValue>();
+					dictionary[key] = value;
+					this._store = dictionary;
 				}
 				else
 				{
