@@ -78,8 +78,8 @@ public class HCBaseConfigData
     
     /// <summary>
     /// Compares the first three dot-separated components of the installed version with the latest
-    /// and minimum versions. Missing components count as 0. A non-numeric component makes int.Parse
-    /// throw, which is caught and returns false.
+    /// and minimum versions, the first differing component deciding. Missing components count as 0.
+    /// A non-numeric component makes int.Parse throw, which is caught and returns false.
     /// </summary>
     public bool IsVersionDepricated(out bool forceUpdate)
     {
@@ -97,6 +97,9 @@ public class HCBaseConfigData
             string[] lastV = this.LastestGameVersion.Split('.');
 
             bool needUpdate = false;
+            // Set once an installed component is above the minimum's; later components are then
+            // not checked against the minimum.
+            bool aboveMin = false;
             int idx = 0;
             while (idx < 3)
             {
@@ -117,25 +120,28 @@ public class HCBaseConfigData
                 }
 
                 // Being below the minimum forces the update regardless of promptUpdatePopup.
-                if (userVersion < server_minValue)
+                if (!aboveMin && userVersion < server_minValue)
                 {
                     needUpdate = true;
                     forceUpdate = true;
                     break;
                 }
+                aboveMin = aboveMin || userVersion > server_minValue;
                 // Once behind latest, the remaining components are checked against the minimum
                 // only to set forceUpdate. E.g. installed 1.2.0, latest 1.3.0, min 1.2.5 with the
                 // popup enabled returns true with forceUpdate true.
                 if(needUpdate)
                 {
-                    for (int i = idx; i < 3; i++)
+                    for (int i = idx; i < 3 && !aboveMin; i++)
                     {
                         userVersion = i < dv.Length ? int.Parse(dv[i]) : 0;
                         server_minValue = i < minV.Length ? int.Parse(minV[i]) : 0;
                         if(userVersion < server_minValue)
                         {
                             forceUpdate = true;
+                            break;
                         }
+                        aboveMin = userVersion > server_minValue;
                     }
                     break;
                 }
