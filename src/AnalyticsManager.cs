@@ -52,9 +52,9 @@ public class AnalyticsManager
         data["InAppName"] = inAppName;
         data["InAppId"] = inAppID;
         data["InAppShop"] = inAppShop;
-        // This converts dollars to whole cents and rounds down, so 4.999 becomes 499.
-        // GameAnalytics receives this amount in "USD", whatever currencyIsoCode says.
-        int amount = Mathf.FloorToInt(dollarValue * 100);
+        // This converts dollars to the nearest whole cent, so 4.99 (498.99997 cents as a float)
+        // becomes 499. GameAnalytics receives this amount in "USD", whatever currencyIsoCode says.
+        int amount = Mathf.RoundToInt(dollarValue * 100);
 
         try
         {
@@ -91,13 +91,13 @@ public class AnalyticsManager
         {
             string[] helper = new string[3];
             int i = 0;
-            // Only the first three values become GA progression levels, in dictionary enumeration
-            // order. Fewer than three leaves the rest null. A value that is not a string throws,
-            // and the catch below only logs it.
+            // Only the first three values become GA progression levels, as text, in dictionary
+            // enumeration order. Fewer than three leaves the rest null. A null data throws, and
+            // the catch below only logs it.
             foreach (object t in data.Values)
             {
                 if (i < helper.Length)
-                    helper[i++] = (string)t;
+                    helper[i++] = t == null ? null : t.ToString();
             }
 
             GameAnalytics.NewProgressionEvent(gaProgression, helper[0], helper[1], helper[2], val.HasValue ? val.Value : 0);
@@ -107,9 +107,9 @@ public class AnalyticsManager
             Debug.LogWarning("GameAnalytics progression tracking failed : " + ex.Message);
         }
 
-        // This runs after the GA call and outside its try. It mutates the caller's dictionary, so
-        // a data that already holds "status" makes Add throw. A null data throws here too, because
-        // the earlier null access was swallowed.
+        // A copy gets the status, so the caller's dictionary is left as it was and may be null or
+        // passed again.
+        data = data == null ? new Dictionary<string, object>() : new Dictionary<string, object>(data);
         data.Add("status", status.ToString());
         TrackEvent("Progress", data, val.HasValue ? (float)val.Value : (float?)null);
     }
@@ -149,11 +149,11 @@ public class AnalyticsManager
 
         if (data != null)
         {
-            // Values are joined in enumeration order, so {a:"x", b:"y"} on "Shop" gives
-            // "Shop:x:y". A non-string value throws outside any try.
+            // Values are joined as text in enumeration order, so {a:"x", b:3} on "Shop" gives
+            // "Shop:x:3".
             foreach (object t in data.Values)
             {
-                gaEventstring += ":" + (string)t;
+                gaEventstring += ":" + t;
             }
         }
 
@@ -193,10 +193,8 @@ public class AnalyticsManager
 
             if (eventValue.HasValue)
             {
-                if (data == null)
-                    data = new Dictionary<string, object>();
-                // This adds to the caller's dictionary. Passing the same dictionary twice with a
-                // value throws on the duplicate key, and the catch only logs it.
+                // A copy gets the value, so the caller's dictionary can be passed again.
+                data = data == null ? new Dictionary<string, object>() : new Dictionary<string, object>(data);
                 data.Add("value", eventValue);
             }
 
