@@ -92,14 +92,15 @@ public class AdsMediationManager : MonoBehaviour
         SupersonicEvents.onInterstitialOpenEvent -= InterstitialAdOpenedEvent;
         SupersonicEvents.onInterstitialCloseEvent -= InterstitialAdClosedEvent;
 
-        // The banner is destroyed on disable, so the next RequestBanner after re-enabling builds a
-        // new one only if _bannerLoaded is false.
+        // The banner is destroyed on disable and marked not loaded, so the next RequestBanner
+        // after re-enabling builds a new one.
         if (_bannerView != null)
         {
             _bannerView.Hide();
             _bannerView.Destroy();
             _bannerView = null;
             _bannerRequester = null;
+            _bannerLoaded = false;
         }
     }
 
@@ -413,6 +414,11 @@ public class AdsMediationManager : MonoBehaviour
     private void InitBanner()
     {
         Debug.Log("Initializing banner");
+        // A banner still loading for an earlier request is destroyed before its replacement is built.
+        if (_bannerView != null)
+        {
+            _bannerView.Destroy();
+        }
         // SmartBanner anchored at the bottom. TestDeviceId, when set, marks requests from that
         // device as test requests.
         _bannerView = new BannerView(HyperCubeSettings.GetBannerId(), AdSize.SmartBanner, AdPosition.Bottom);
@@ -549,10 +555,10 @@ public class AdsMediationManager : MonoBehaviour
     /// </summary>
     private void ClearAndResetAds(object param)
     {
+        _interstitialDisplayed = false;
         TriggerInterstitialCallback();
         _warmingUpInterstitial = false;
         _interstitialInitialized = false;
-        _interstitialDisplayed = false;
         _currentInterstitialPlacementId = null;
         _interstitialCB = null;
         WarmUpInterstitial();

@@ -1,3 +1,4 @@
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
@@ -34,6 +35,45 @@ namespace Game.Tests.Slips
             }
 
             Assert.True(rewarded);
+        }
+
+        // A banner asked for after the manager was switched off and on, once a banner had loaded, is built and shown.
+        [Fact]
+        public void BannerShowsAgainAfterTheManagerIsSwitchedOffAndOn()
+        {
+            SlipScene.Begin();
+            AdsMediationManager ads = new GameObject("AdsMediationManager").AddComponent<AdsMediationManager>();
+            ads.RequestBanner("banner");
+            Host.Run(0.5f);
+            ads.gameObject.SetActive(false);
+            ads.gameObject.SetActive(true);
+
+            bool? shown = null;
+            ads.RequestBanner("banner", displayed => shown = displayed);
+            Host.Run(0.5f);
+            Object.Destroy(ads.gameObject);
+            Host.Step(1f / 30f);
+
+            Assert.True(shown);
+        }
+
+        // A banner asked for again while the first is loading replaces it: one banner loads.
+        [Fact]
+        public void SecondBannerRequestWhileLoadingReplacesTheFirstBanner()
+        {
+            SlipScene.Begin();
+            AdsMediationManager ads = new GameObject("AdsMediationManager").AddComponent<AdsMediationManager>();
+
+            string output = GameManagerTests.Output(() =>
+            {
+                ads.RequestBanner("banner");
+                ads.RequestBanner("banner");
+                Host.Run(0.5f);
+            });
+            Object.Destroy(ads.gameObject);
+            Host.Step(1f / 30f);
+
+            Assert.Single(Regex.Matches(output, "AdMob: banner loaded"));
         }
     }
 }
