@@ -61,6 +61,7 @@ public class HyperCubeCanvas : MonoBehaviour
 	public Button[] RatingStars;
 
 	private Texture2D _crossPromoTexture;
+	private Sprite _crossPromoSprite;
 	private string _crossPromoUrl;
 	private string _crossPromoImageUrl;
 	private HyperCubePlatform.AdDisplayCallback _crossPromoCallback;
@@ -278,9 +279,14 @@ public class HyperCubeCanvas : MonoBehaviour
 		_crossPromoCallback = adClosedCallback;
 
 		Texture2D img = _crossPromoTexture;
-		// A new Sprite is built from the cached texture each time the promo is shown.
-		Sprite sprite = Sprite.Create (img, new Rect (0.0f, 0.0f, img.width, img.height), new Vector2 (0.0f, 0.0f));
-		CrossPromoImage.sprite = sprite;
+		// A new Sprite is built from the cached texture each time the promo is shown, and the
+		// previous one is destroyed.
+		if(_crossPromoSprite != null)
+		{
+			Destroy(_crossPromoSprite);
+		}
+		_crossPromoSprite = Sprite.Create (img, new Rect (0.0f, 0.0f, img.width, img.height), new Vector2 (0.0f, 0.0f));
+		CrossPromoImage.sprite = _crossPromoSprite;
 
 		// Width is fixed at 690 units and height keeps the texture's aspect ratio; a 1380x920
 		// image gives 690 * (920 / 1380) = 460.
