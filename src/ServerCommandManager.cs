@@ -275,6 +275,10 @@ public class ComObject : DownloadHandlerScript {
 	/// </summary>
 	/// <param name="obj">message containing error</param>
 	private void AbortCallback(object message) {
+		// An aborted command's request and its handlers are released, as a finished one's.
+		if(_webRequest != null) {
+			_webRequest.Dispose();
+		}
 		if(_abortCallback != null) {
 			Debug.Log(ToString() + " aborted - " + ((message as string) ?? "No reason"));
 			_abortCallback(null, _abortStatus , message as string ?? "Command Aborted");
@@ -283,6 +287,10 @@ public class ComObject : DownloadHandlerScript {
 	}
 	
 	private void Complete(object responseRawData) {
+		// The request is over, so it and its handlers are released.
+		if(_webRequest != null) {
+			_webRequest.Dispose();
+		}
 		try {
 			if (responseRawData == null) {
 				Abort("112: Networking error");
