@@ -56,6 +56,7 @@ public class CallbackInvoker : MonoBehaviour
                 // the same thread re-enters the lock and may run this frame.
                 if (Time.time >= _delayedlist[i].dueDate)
                 {
+                    DelayedCallback due = _delayedlist[i];
                     try
                     {
                         _delayedlist[i].callback(_delayedlist[i].context);
@@ -64,9 +65,11 @@ public class CallbackInvoker : MonoBehaviour
                     {
                         Debug.LogException(ex);
                     }
-                    // This removes and steps back so the next entry is not skipped. A callback may
-                    // itself remove entries, which shifts the index.
-                    _delayedlist.RemoveAt(i--);
+                    // A callback may itself remove entries, this one included, which shifts the
+                    // index; so this one is removed by reference and the scan starts again from the
+                    // first entry (those before it are not due, those after it are not skipped).
+                    _delayedlist.Remove(due);
+                    i = -1;
                 }
             }
         }
