@@ -76,8 +76,9 @@ public class PoolManager
     public GameObject Instantiate(string prefabName, Vector3 position, Quaternion rotation, float lifeTime)
     {
         GameObject res = Instantiate(prefabName, position, rotation);
-        // Release runs after lifeTime seconds through a DOTween delayed call.
-        DOVirtual.DelayedCall(lifeTime, () => OnLifeTimeOver(res));
+        // Release runs after lifeTime seconds through a DOTween delayed call, targeted at the
+        // object so that an earlier Release cancels it.
+        DOVirtual.DelayedCall(lifeTime, () => OnLifeTimeOver(res)).SetTarget(res);
         return res;
     }
 
@@ -169,6 +170,7 @@ public class PoolManager
         else
         {
             _issuedObjects.Remove(obj);
+            DOTween.Kill(obj);
             var pool = GetPool(name);
             pool.pool.Enqueue(obj);
             EndService(obj);

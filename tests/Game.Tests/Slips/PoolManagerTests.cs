@@ -20,5 +20,22 @@ namespace Game.Tests.Slips
             Assert.True(coin == null);
             Assert.True(PoolManager.Instance.Instantiate("Slips/Coin") != null);
         }
+
+        // An object given a lifetime and released before its end goes whole to its next user: the lifetime's end
+        // releases it no more.
+        [Fact]
+        public void ReleaseBeforeTheLifetimeEndsCancelsIt()
+        {
+            SlipScene.Begin();
+            Host.RegisterPrefab("Slips/Spark", new GameObject("Spark"));
+            GameObject spark = PoolManager.Instance.Instantiate("Slips/Spark", Vector3.zero, Quaternion.identity, 1f);
+            PoolManager.Instance.Release(spark);
+            GameObject next = PoolManager.Instance.Instantiate("Slips/Spark");
+
+            Host.Run(1.5f);
+
+            Assert.Same(spark, next);
+            Assert.True(next.activeSelf);
+        }
     }
 }
