@@ -393,6 +393,8 @@ public class SoundManager
     /// </summary>
     public void PlaySoundOnce(string soundPrefabName, float volume = 1.0f, float pitch = 1.0f, float pan = 0, float delay = 0.1f, int limit = 20)
     {
+        // The limit reads the listener, which PlaySound makes only while sound effects are on.
+        Initialize();
         float time = Time.time;
         float lastTime;
         bool play;

@@ -33,5 +33,29 @@ namespace Game.Tests.Slips
                 SoundManager.instance.ResetForReboot();
             }
         }
+
+        // With sound effects off, a sound played once and again after its delay plays nothing and throws nothing.
+        [Fact]
+        public void PlaySoundOnceWithEffectsOffPlaysNothing()
+        {
+            const string click = "Sound/SoundFX/button_click";
+            GameManagerTests.StartProgram("slips-sound");
+            SoundManager.instance.ResetForReboot();
+            UserSettings.Instance.CurrentSettings.SfxActive = false;
+            try
+            {
+                SoundManager.instance.PlaySoundOnce(click);
+                Host.Run(0.2f);
+
+                SoundManager.instance.PlaySoundOnce(click);
+
+                Assert.Null(GameObject.Find("SoundChannel(pooled)"));
+            }
+            finally
+            {
+                UserSettings.Instance.CurrentSettings.SfxActive = true;
+                SoundManager.instance.ResetForReboot();
+            }
+        }
     }
 }
