@@ -164,8 +164,13 @@ public class SoundManager
 
     public void PreloadMusic(string musicPrefabName)
     {
+        // A track not in Resources is not kept, so PlayMusic still goes through the music loader.
         if (!_preloadedMusic.ContainsKey(musicPrefabName))
-            _preloadedMusic[musicPrefabName] = Resources.Load<AudioClip>("Sound/Music/" + musicPrefabName);
+        {
+            AudioClip clip = Resources.Load<AudioClip>("Sound/Music/" + musicPrefabName);
+            if (clip != null)
+                _preloadedMusic[musicPrefabName] = clip;
+        }
     }
 
     /// <summary>
@@ -495,7 +500,9 @@ public class SoundManager
         if (clip == null)
         {
             Debug.LogWarning("SoundFX missing : " + soundPrefabName);
-            ReleaseAudioSource(soundChannel);
+            // A stop channel stays its owner's; PlaySoundStop hides it when nothing played.
+            if (releaseAtEnd)
+                ReleaseAudioSource(soundChannel);
             return 0.0f;
         }
 
