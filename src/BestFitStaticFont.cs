@@ -48,6 +48,9 @@ public class BestFitStaticFont : MonoBehaviour
             if (_text.preferredWidth > maxWidth)
             {
                 _text.horizontalOverflow = HorizontalWrapMode.Wrap;
+                // Wrapped text may fit larger than the width's fit, so the height search starts
+                // again from the maximum.
+                _text.fontSize = MaxSize;
                 FitHeight(localTransform);
             }
         }
