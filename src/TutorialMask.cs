@@ -123,6 +123,7 @@ public class TutorialMask : MonoBehaviour
 
     public void AddTutoWidget(string prefab, Vector2 position, Vector3 scale = default(Vector3), Transform parent = null)
     {
+        ResolveComponent();
         if (scale == default(Vector3))
         {
             scale = Vector3.one;
@@ -130,8 +131,7 @@ public class TutorialMask : MonoBehaviour
         _clickTutoAnchor.gameObject.SetActive(true);
         var go = HypercubeUtils.InstantiatePrefab(prefab);
         _clickTutoGO.Add(go);
-        // AddTutoWidget does not call ResolveComponent, yet MoveHand reads the hand prefab's size,
-        // so the prefab must be loaded by Start or an earlier call.
+        // MoveHand reads the hand prefab's size, loaded by ResolveComponent above.
         go.transform.SetParent(parent ?? _clickTutoAnchor);
         MoveHand(position, go);
         go.transform.localScale = scale;
@@ -441,6 +441,7 @@ public class TutorialMask : MonoBehaviour
     {
         get
         {
+            ResolveComponent();
             return _maskedPanelImg.color;
         }
         set
