@@ -230,6 +230,8 @@ public class TutorialMask : MonoBehaviour
     /// <param name="clickRelPos">Position of the clickHand, optional</param>
     public TutorialMask ShowTutoMask(RectTransform maskTransform, bool showClick = false, bool showSwipe = false, string hintText = null, HintTextPosition hintPos = HintTextPosition.Inside, float yHintRelativePos = 0, float delay = 0, float fadeDuration = 0.2f, float fadeAlpha = 0.6f, Vector2 clickRelPos = default(Vector2))
     {
+        // A fade-out still running or an earlier delayed show would hide or redo this one.
+        DOTween.Kill(this);
         // The panels are hidden until the fade starts so a stale dark mask is not shown during the
         // delay.
         SetPanelsActive(false);
@@ -292,7 +294,7 @@ public class TutorialMask : MonoBehaviour
             // game is paused.
             DOVirtual.DelayedCall(delay, () => {
                 FadeAfterDelay(new Color(0f, 0f, 0f, 0f), new Color(0f, 0f, 0f, fadeAlpha), fadeDuration);
-            }, true);
+            }, true).SetTarget(this);
             
         }
 
@@ -378,6 +380,8 @@ public class TutorialMask : MonoBehaviour
         if(!_maskEnabled)
             return;
 
+        // A show still waiting for its delay, or its fade-in, is cancelled.
+        DOTween.Kill(this);
         DeleteAllHands();
         EnableSwipeTuto(false);
         _maskEnabled = false;
@@ -394,7 +398,7 @@ public class TutorialMask : MonoBehaviour
         PanelsColor = colorStart;
         SetPanelsActive(true);
         // Linear fade of all five panels at once through the PanelsColor setter.
-        Tween tmpTween = DOTween.To(()=> PanelsColor, val => PanelsColor = val, colorEnd, duration).SetEase(Ease.Linear).SetDelay(delay);
+        Tween tmpTween = DOTween.To(()=> PanelsColor, val => PanelsColor = val, colorEnd, duration).SetEase(Ease.Linear).SetDelay(delay).SetTarget(this);
         // The flag is copied so the completion callback uses the value of this call.
         bool tmpFadeCtrl = FadeOut;
         tmpTween.OnComplete(()=> FadeOutComplete(tmpTween, tmpFadeCtrl));

@@ -22,5 +22,36 @@ namespace Game.Tests.Slips
 
             Assert.NotNull(mask.GetClickHand(0));
         }
+
+        // The next step shown while the last one's mask still fades out stays shown.
+        [Fact]
+        public void StepShownDuringTheFadeOutStaysShown()
+        {
+            TutorialHandler tutorial = Tutorial();
+            tutorial.DisplayTutorialStep(0);
+            Host.Run(0.5f);
+            tutorial.HideTutorialHandOfStopSteps();
+            Host.Run(0.1f);
+
+            tutorial.DisplayTutorialStep(1);
+            Host.Run(0.5f);
+
+            Assert.True(tutorial.Mask.gameObject.activeSelf);
+            Assert.True(tutorial.Mask.IsActive);
+        }
+
+        // A mask hidden before its delay ends is not shown at the delay's end.
+        [Fact]
+        public void MaskHiddenDuringItsDelayStaysHidden()
+        {
+            TutorialHandler tutorial = Tutorial();
+            tutorial.Mask.ShowTutoMaskWithClick(tutorial.TapZone, "tuto_jump_hole", delay: 0.5f);
+
+            tutorial.Mask.HideMask();
+            Host.Run(1f);
+
+            Assert.Null(tutorial.Mask.GetClickHand(0));
+            Assert.False(tutorial.Mask.IsActive);
+        }
     }
 }
