@@ -186,7 +186,11 @@ public class TutorialMask : MonoBehaviour
         _swipeTutoAnchor.gameObject.SetActive(state);
         if (state)
         {
-            // Each enable creates a new instance; only the last one is kept for destruction.
+            // Each enable replaces the instance of the one before, which is destroyed.
+            if (_swipeTutoGO != null)
+            {
+                Destroy(_swipeTutoGO);
+            }
             _swipeTutoGO = HypercubeUtils.InstantiatePrefab("Tutorial/SwipeTuto", _swipeTutoAnchor, Vector3.zero);
         }
         else if (_swipeTutoGO != null)
