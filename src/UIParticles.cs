@@ -71,7 +71,7 @@ public class UIParticles : MonoBehaviour
 			Vector2 pos = new Vector2(Random.Range(-rangeX, rangeX), Random.Range(-rangeY, rangeY));
 			go.transform.localPosition = pos;
 			go.transform.localScale = new Vector3(0.5f, 0.5f, 1);
-			go.transform.localEulerAngles = new Vector3(0, 0, Random.Range(0f, 3.14f));
+			go.transform.localEulerAngles = new Vector3(0, 0, Random.Range(0f, 3.14f) * Mathf.Rad2Deg);
 			
 			float biggestScale = Random.Range(0.8f, 1.5f);
 			// With the defaults, 1 s life and 0.1 mid life, particles grow and brighten for 0.1 s,
@@ -91,7 +91,7 @@ public class UIParticles : MonoBehaviour
 			GameObject go_tmp = go;
 			// The rise is relative to the spawn point; on completion the particle is hidden and
 			// queued for reuse.
-			go.transform.DOLocalMove(new Vector3(0, ParticleRise, 0), ParticleLife).SetRelative().SetEase(Ease.InQuad).OnComplete(() => OnParticleLifeComplete(go_tmp));
+			go.transform.DOLocalMove(new Vector3(0, ParticleRise, 0), ParticleLife).SetRelative().SetEase(RiseEaseType).OnComplete(() => OnParticleLifeComplete(go_tmp));
 		}
 	}
 	
