@@ -123,6 +123,7 @@ public class TutorialMask : MonoBehaviour
 
     public void AddTutoWidget(string prefab, Vector2 position, Vector3 scale = default(Vector3), Transform parent = null)
     {
+        ResolveComponent();
         if (scale == default(Vector3))
         {
             scale = Vector3.one;
@@ -130,8 +131,7 @@ public class TutorialMask : MonoBehaviour
         _clickTutoAnchor.gameObject.SetActive(true);
         var go = HypercubeUtils.InstantiatePrefab(prefab);
         _clickTutoGO.Add(go);
-        // AddTutoWidget does not call ResolveComponent, yet MoveHand reads the hand prefab's size,
-        // so the prefab must be loaded by Start or an earlier call.
+        // MoveHand reads the hand prefab's size, loaded by ResolveComponent above.
         go.transform.SetParent(parent ?? _clickTutoAnchor);
         MoveHand(position, go);
         go.transform.localScale = scale;
@@ -186,7 +186,11 @@ public class TutorialMask : MonoBehaviour
         _swipeTutoAnchor.gameObject.SetActive(state);
         if (state)
         {
-            // Each enable creates a new instance; only the last one is kept for destruction.
+            // Each enable replaces the instance of the one before, which is destroyed.
+            if (_swipeTutoGO != null)
+            {
+                Destroy(_swipeTutoGO);
+            }
             _swipeTutoGO = HypercubeUtils.InstantiatePrefab("Tutorial/SwipeTuto", _swipeTutoAnchor, Vector3.zero);
         }
         else if (_swipeTutoGO != null)
@@ -230,6 +234,8 @@ public class TutorialMask : MonoBehaviour
     /// <param name="clickRelPos">Position of the clickHand, optional</param>
     public TutorialMask ShowTutoMask(RectTransform maskTransform, bool showClick = false, bool showSwipe = false, string hintText = null, HintTextPosition hintPos = HintTextPosition.Inside, float yHintRelativePos = 0, float delay = 0, float fadeDuration = 0.2f, float fadeAlpha = 0.6f, Vector2 clickRelPos = default(Vector2))
     {
+        // A fade-out still running or an earlier delayed show would hide or redo this one.
+        DOTween.Kill(this);
         // The panels are hidden until the fade starts so a stale dark mask is not shown during the
         // delay.
         SetPanelsActive(false);
@@ -292,7 +298,7 @@ public class TutorialMask : MonoBehaviour
             // game is paused.
             DOVirtual.DelayedCall(delay, () => {
                 FadeAfterDelay(new Color(0f, 0f, 0f, 0f), new Color(0f, 0f, 0f, fadeAlpha), fadeDuration);
-            }, true);
+            }, true).SetTarget(this);
             
         }
 
@@ -378,6 +384,8 @@ public class TutorialMask : MonoBehaviour
         if(!_maskEnabled)
             return;
 
+        // A show still waiting for its delay, or its fade-in, is cancelled.
+        DOTween.Kill(this);
         DeleteAllHands();
         EnableSwipeTuto(false);
         _maskEnabled = false;
@@ -394,7 +402,7 @@ public class TutorialMask : MonoBehaviour
         PanelsColor = colorStart;
         SetPanelsActive(true);
         // Linear fade of all five panels at once through the PanelsColor setter.
-        Tween tmpTween = DOTween.To(()=> PanelsColor, val => PanelsColor = val, colorEnd, duration).SetEase(Ease.Linear).SetDelay(delay);
+        Tween tmpTween = DOTween.To(()=> PanelsColor, val => PanelsColor = val, colorEnd, duration).SetEase(Ease.Linear).SetDelay(delay).SetTarget(this);
         // The flag is copied so the completion callback uses the value of this call.
         bool tmpFadeCtrl = FadeOut;
         tmpTween.OnComplete(()=> FadeOutComplete(tmpTween, tmpFadeCtrl));
@@ -441,6 +449,7 @@ public class TutorialMask : MonoBehaviour
     {
         get
         {
+            ResolveComponent();
             return _maskedPanelImg.color;
         }
         set
