@@ -132,7 +132,7 @@ public class HTTPDownloader : IDisposable
             return;
 
         if (DownloadProgressChanged != null)
-            DownloadProgressChanged(this, _backgroundReadByte + _downloadRequest.downloadedBytes, _backgroundReadByte+ContentLength);
+            DownloadProgressChanged(this, _backgroundReadByte + (long)_downloadRequest.downloadedBytes, _backgroundReadByte+ContentLength);
     }
 
     /// <summary>
