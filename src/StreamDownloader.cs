@@ -64,7 +64,14 @@ public class StreamDownloader : DownloadHandlerScript, IDisposable
 
     protected override void CompleteContent()
     {
-        // Completion is signalled only when not cancelled, and the writer is closed either way.
+        // The writer is closed either way, before completion is signalled (only when not cancelled), so the
+        // callback finds the whole file.
+        if (_binaryWriter != null)
+        {
+            _binaryWriter.Flush();
+            _binaryWriter.Close();
+            _binaryWriter = null;
+        }
         if(!_downloadCancelled)
         {
             _completed = true;
@@ -72,12 +79,6 @@ public class StreamDownloader : DownloadHandlerScript, IDisposable
             {
                 _complitionCallback(this, null);
             }
-        }
-        if (_binaryWriter != null)
-        {
-            _binaryWriter.Flush();
-            _binaryWriter.Close();
-            _binaryWriter = null;
         }
         Buffer = new byte[50000];
     }

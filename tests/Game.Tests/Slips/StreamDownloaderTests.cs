@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using Xunit;
 
@@ -5,6 +6,18 @@ namespace Game.Tests.Slips
 {
     public class StreamDownloaderTests
     {
+        // Hands the downloader its data and its end, as the web request does.
+        private class Fed : StreamDownloader
+        {
+            public Fed(Stream stream, EventHandler completeCallback) : base(stream, completeCallback) { }
+
+            public void Download(byte[] data)
+            {
+                ReceiveData(data, data.Length);
+                CompleteContent();
+            }
+        }
+
         // Cancelling a download closes its file and does not throw (HTTPDownloader.CancelAsync cancels this way).
         [Fact]
         public void CancelClosesTheFile()
@@ -15,6 +28,19 @@ namespace Game.Tests.Slips
             downloader.CancelDownload();
 
             Assert.False(file.CanWrite);
+        }
+
+        // The completion callback finds the whole file (HTTPDownloader's DownloadFileCompleted listener reads it then).
+        [Fact]
+        public void CompletionFindsTheWholeFile()
+        {
+            string path = Path.GetTempFileName();
+            byte[] read = null;
+            Fed downloader = new Fed(new FileStream(path, FileMode.Create), (sender, e) => read = File.ReadAllBytes(path));
+
+            downloader.Download(new byte[] { 1, 2, 3 });
+
+            Assert.Equal(new byte[] { 1, 2, 3 }, read);
         }
     }
 }
