@@ -230,7 +230,10 @@ public class ImageManager {
 
 			ImageManager.Instance.LoadingComplete(texName, tex, DelegatesToCall.Count);
 			foreach (ImageLoadFinishedHandler del in DelegatesToCall) {
-				del(texName, tex);
+				// A request with no callback is queued only for its reference.
+				if (del != null) {
+					del(texName, tex);
+				}
 			}
 		}
 	}

@@ -26,6 +26,19 @@ namespace Game.Tests.Slips
             return cached;
         }
 
+        // A request with no callback (it only takes a reference) does not keep the others' callbacks from running.
+        [Fact]
+        public void RequestWithoutCallbackLeavesTheOthersCalled()
+        {
+            string dir = SlipScene.Begin();
+            SlipScene.Write(Path.Combine(dir, "save", "Content", "nocb.png"), SlipScene.Png(4, 4));
+            new GameObject("FileManager").AddComponent<FileManager>();
+            ImageManager.Instance.Reset();
+
+            ImageManager.Instance.GetTexture("nocb.png", null);
+            Load("nocb.png");
+        }
+
         // P24: after DumpContent the least recently used image is still the one evicted.
         [Fact]
         public void EvictionStaysLeastRecentlyUsedAfterDumpContent()
