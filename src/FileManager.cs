@@ -161,7 +161,7 @@ public class FileManager : MonoBehaviour
 		}
 		if (func != null)
 		{
-			func(fileName, www.texture);
+			func(fileName, string.IsNullOrEmpty(www.error) ? www.texture : null);
 		}
 	}
 
