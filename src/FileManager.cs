@@ -170,9 +170,10 @@ public class FileManager : MonoBehaviour
 		string fileUrl = FileManager.GetFileUrl("Content/" + fileName);
 		if (fileUrl == null)
 		{
-			// Called without the null check used after the download, so a null callback throws
-			// here when the file is missing.
-			func(fileName, null);
+			if (func != null)
+			{
+				func(fileName, null);
+			}
 			yield break;
 		}
 		WWW www = new WWW(fileUrl);
@@ -395,10 +396,12 @@ public class FileManager : MonoBehaviour
 			fileUrl = FileManager.GetFileUrl(fileName);
 		}
 		
-		// Unlike the lookup in GetImageFileCoroutine, this calls func without a null check.
 		if (fileUrl == null)
 		{
-			func(fileName, default(T));
+			if (func != null)
+			{
+				func(fileName, default(T));
+			}
 			yield break;
 		}
 		
