@@ -418,8 +418,12 @@ public class FileManager : MonoBehaviour
 					ser.Converters.Add(new SecureValueConverter<float>());
 					ser.Converters.Add(new SecureValueConverter<string>());
 					ser.Converters.Add(new SecureValueConverter<long>());
+			if (!string.IsNullOrEmpty(www.error))
+			{
+				func(fileName, default(T));
+			}
 			// The extension comes from the resolved URL, so only the ".wtf" copies are decrypted.
-			if (fileUrl.EndsWith(".wtf"))
+			else if (fileUrl.EndsWith(".wtf"))
 			{
 				using (MemoryStream ms = new MemoryStream(www.bytes))
 				{
