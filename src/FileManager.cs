@@ -163,6 +163,7 @@ public class FileManager : MonoBehaviour
 		{
 			func(fileName, string.IsNullOrEmpty(www.error) ? www.texture : null);
 		}
+		www.Dispose();
 	}
 
 	private static IEnumerator GetAssetBundleFileCoroutine(string fileName, ContentRecievedDelegate<AssetBundle> func)
@@ -188,6 +189,7 @@ public class FileManager : MonoBehaviour
 				func(fileName, www.assetBundle);
 			}
 		}
+		www.Dispose();
 	}
 	
 
@@ -447,6 +449,7 @@ public class FileManager : MonoBehaviour
 				}
 			}
 		}
+		www.Dispose();
 		
 	}
     public void GetJSONObjectAsync<T>(string fileName, ContentRecievedDelegate<T> func, bool content = true)
