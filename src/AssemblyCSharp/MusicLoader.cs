@@ -45,6 +45,7 @@ public class MusicLoader : MonoBehaviour
 
         // Unload(false) leaves the loaded clip alive while freeing the bundle.
         www.assetBundle.Unload(false);
+        www.Dispose();
 
         _previousLoadedMusicName = mData.musicPrefabName;
         _previousLoadedMusic = mData.audioClip;
