@@ -161,8 +161,9 @@ public class FileManager : MonoBehaviour
 		}
 		if (func != null)
 		{
-			func(fileName, www.texture);
+			func(fileName, string.IsNullOrEmpty(www.error) ? www.texture : null);
 		}
+		www.Dispose();
 	}
 
 	private static IEnumerator GetAssetBundleFileCoroutine(string fileName, ContentRecievedDelegate<AssetBundle> func)
@@ -170,9 +171,10 @@ public class FileManager : MonoBehaviour
 		string fileUrl = FileManager.GetFileUrl("Content/" + fileName);
 		if (fileUrl == null)
 		{
-			// Called without the null check used after the download, so a null callback throws
-			// here when the file is missing.
-			func(fileName, null);
+			if (func != null)
+			{
+				func(fileName, null);
+			}
 			yield break;
 		}
 		WWW www = new WWW(fileUrl);
@@ -187,6 +189,7 @@ public class FileManager : MonoBehaviour
 				func(fileName, www.assetBundle);
 			}
 		}
+		www.Dispose();
 	}
 	
 
@@ -395,10 +398,12 @@ public class FileManager : MonoBehaviour
 			fileUrl = FileManager.GetFileUrl(fileName);
 		}
 		
-		// Unlike the lookup in GetImageFileCoroutine, this calls func without a null check.
 		if (fileUrl == null)
 		{
-			func(fileName, default(T));
+			if (func != null)
+			{
+				func(fileName, default(T));
+			}
 			yield break;
 		}
 		
@@ -415,8 +420,12 @@ public class FileManager : MonoBehaviour
 					ser.Converters.Add(new SecureValueConverter<float>());
 					ser.Converters.Add(new SecureValueConverter<string>());
 					ser.Converters.Add(new SecureValueConverter<long>());
+			if (!string.IsNullOrEmpty(www.error))
+			{
+				func(fileName, default(T));
+			}
 			// The extension comes from the resolved URL, so only the ".wtf" copies are decrypted.
-			if (fileUrl.EndsWith(".wtf"))
+			else if (fileUrl.EndsWith(".wtf"))
 			{
 				using (MemoryStream ms = new MemoryStream(www.bytes))
 				{
@@ -440,6 +449,7 @@ public class FileManager : MonoBehaviour
 				}
 			}
 		}
+		www.Dispose();
 		
 	}
     public void GetJSONObjectAsync<T>(string fileName, ContentRecievedDelegate<T> func, bool content = true)
