@@ -43,7 +43,7 @@ namespace UnityEngine.Networking
         public UploadHandler uploadHandler { get; set; }
         public DownloadHandler downloadHandler { get; set; }
         public bool isError { get { return _isError; } }
-        public ulong downloadedBytes { get { return (ulong)_downloadedBytes; } }
+        public long downloadedBytes { get { return _downloadedBytes; } }
 
         public void SetRequestHeader(string name, string value) { _headers.Add(new KeyValuePair<string, string>(name, value)); }
 
