@@ -83,21 +83,10 @@ namespace Game.Tests.Slips
             Assert.Equal("D", lexicon.RandomWordFromScore(3, 3));
         }
 
-        // P21: with words scored 1, 2 an exact match on the last score is found.
+        // P21: with words scored 1, 2 an exact match on the last score is found. 11: the file gives their score sum
+        // (3) beside their count (2); the word list holds the count, so the top word still bounds the search.
         [Fact]
         public void ExactMatchOnTheLastScoreIsFound()
-        {
-            Host.Reset();
-            LexIndex lexicon = Lexicon(Points(0, 1, 2), 3, 2, 2,
-                Letter('A'), Children(2),
-                WordEnd('B'), WordEnd('C'));
-
-            Assert.Equal("C", lexicon.RandomWordFromScore(2, 2));
-        }
-
-        // 11: the word list holds the file's word count, not its score sum, so the top word still bounds the search.
-        [Fact]
-        public void WordsOfAFileWhoseScoreSumIsNotItsWordCountAreFound()
         {
             Host.Reset();
             LexIndex lexicon = Lexicon(Points(0, 1, 2), 3, 2, 3,
