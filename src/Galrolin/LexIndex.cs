@@ -117,6 +117,8 @@ namespace Galrolin
             int nodeAllocIdx = 0;
             int chldAllocIdx = 0;
             ParseTree(rd, ref nodeAllocIdx, ref chldAllocIdx);
+            // The tree may hold words the word list does not record: keep only the filled entries.
+            Array.Resize(ref _words, _numWords);
 
             //Sort the words by score in ascending order
             Array.Sort<LexWord>(_words, 0, _numWords);

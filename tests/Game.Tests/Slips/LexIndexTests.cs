@@ -96,6 +96,19 @@ namespace Game.Tests.Slips
             Assert.Equal("C", lexicon.RandomWordFromScore(2, 2));
         }
 
+        // A word the tree holds but the word list does not record (01xlllll) leaves no empty entry in the list.
+        [Fact]
+        public void WordOutsideTheWordListLeavesNoEmptyEntry()
+        {
+            Host.Reset();
+            LexIndex lexicon = Lexicon(Points(0, 1, 2), 3, 2, 1,
+                Letter('A'), Children(2),
+                WordEnd('B'), (byte)(0x60 | Letter('C')));
+
+            Assert.True(lexicon.IsAWord("C"));
+            Assert.Equal("B", lexicon.RandomWordFromScore(1, 1));
+        }
+
         // 24: no word has the mandatory score, so that pick is skipped and the next one still gives its letters.
         [Fact]
         public void MandatoryScoreWithNoWordIsSkipped()
