@@ -36,7 +36,7 @@ public class FileManager : MonoBehaviour
 	{
 		string extension = Path.GetExtension(fileName);
 		// Only used when a ".wtf" copy is found, so the returned URL points at the encrypted file.
-		string fileName1 = Path.ChangeExtension(fileName, "wtf");		
+		string encryptedFileName = Path.ChangeExtension(fileName, "wtf");		
 		string filePath = String.Format("{0}/{1}", Application.persistentDataPath, fileName);		
 		bool mayBeEncrypted = extension == ".txt" || extension == ".xml" || extension == ".json";
 		if (mayBeEncrypted)
@@ -44,7 +44,7 @@ public class FileManager : MonoBehaviour
 			string encryptedFilePath = Path.ChangeExtension(filePath, "wtf");
 			if (File.Exists(encryptedFilePath))
 			{
-				return string.Format("{0}/{1}", HypercubeUtils.PersistentDataUrl, fileName1);
+				return string.Format("{0}/{1}", HypercubeUtils.PersistentDataUrl, encryptedFileName);
 			}
 		}
 		if (File.Exists(filePath))
@@ -57,7 +57,7 @@ public class FileManager : MonoBehaviour
 			string encryptedFilePath = Path.ChangeExtension(filePath, "wtf");
 			if (File.Exists(encryptedFilePath))
 			{
-				return string.Format("{0}/{1}", HypercubeUtils.StreamingAssetsUrl, fileName1);
+				return string.Format("{0}/{1}", HypercubeUtils.StreamingAssetsUrl, encryptedFileName);
 			}
 		}
 		if (File.Exists(filePath))
@@ -116,10 +116,10 @@ public class FileManager : MonoBehaviour
 	/// Key and IV both come from PBKDF2 over the secret, salted with the secret's own UTF-8 bytes,
 	/// so every call yields the same pair. Encryption and decryption both depend on this.
 	/// </summary>
-	private RijndaelManaged GetDecryptor(string _secretKey)
+	private RijndaelManaged GetCipher(string secretKey)
 	{
-		byte[] keyArray = Encoding.UTF8.GetBytes(_secretKey);
-		Rfc2898DeriveBytes pdb = new Rfc2898DeriveBytes(_secretKey, keyArray);
+		byte[] keyArray = Encoding.UTF8.GetBytes(secretKey);
+		Rfc2898DeriveBytes pdb = new Rfc2898DeriveBytes(secretKey, keyArray);
 		RijndaelManaged rij = new RijndaelManaged();
 		// Default Rijndael sizes give a 32-byte key and a 16-byte IV, drawn in that order from the
 		// one derivation stream.
@@ -230,7 +230,7 @@ public class FileManager : MonoBehaviour
 		
 		if (needDecryption)
 		{
-			RijndaelManaged rij = GetDecryptor(_secretKey);
+			RijndaelManaged rij = GetCipher(_secretKey);
 			ICryptoTransform decryptor = rij.CreateDecryptor();
 			CryptoStream cryptoStream = new CryptoStream(fileStream, decryptor, CryptoStreamMode.Read);
             return cryptoStream;
@@ -279,14 +279,14 @@ public class FileManager : MonoBehaviour
 
     public void SaveTextFile(string fileName, string text, bool noBackup = false)
     {
-        bool needDecryption;
-        using (FileStream fileStream = CreateFileStream(fileName, out needDecryption))
+        bool needEncryption;
+        using (FileStream fileStream = CreateFileStream(fileName, out needEncryption))
         {
-            if (needDecryption)
+            if (needEncryption)
             {
                 using (BinaryWriter writer = new BinaryWriter(fileStream, Encoding.UTF8))
                 {
-                    RijndaelManaged rij = GetDecryptor(_secretKey);
+                    RijndaelManaged rij = GetCipher(_secretKey);
                     ICryptoTransform encryptor = rij.CreateEncryptor();
                     byte[] bytes = Encoding.UTF8.GetBytes(text);
                     // Encrypts the whole text in one final block, so the file holds only
@@ -310,9 +310,9 @@ public class FileManager : MonoBehaviour
 
     public void SaveJSONObject<T>(string fileName, T content, bool noBackup = false)
     {
-        bool needDecryption;
+        bool needEncryption;
         // The stream-disposing cleanup at the end of this block closes the file stream.
-        using (Stream fileStream = CreateFileStream(fileName, out needDecryption))
+        using (Stream fileStream = CreateFileStream(fileName, out needEncryption))
         {
             JsonSerializer serializer = JsonSerializer.Create(new JsonSerializerSettings());
             // These converters must match the ones in GetJSONObject and GetJSONObjectCoroutine, or
@@ -322,9 +322,9 @@ public class FileManager : MonoBehaviour
             serializer.Converters.Add(new SecureValueConverter<float>());
             serializer.Converters.Add(new SecureValueConverter<string>());
             serializer.Converters.Add(new SecureValueConverter<long>());
-            if (needDecryption)
+            if (needEncryption)
             {
-                RijndaelManaged rij = GetDecryptor(_secretKey);
+                RijndaelManaged rij = GetCipher(_secretKey);
                 ICryptoTransform encryptor = rij.CreateEncryptor();
                 CryptoStream cryptoStream = new CryptoStream(fileStream, encryptor, CryptoStreamMode.Write);
                 StreamWriter writer = new StreamWriter(cryptoStream, Encoding.UTF8);
@@ -410,7 +410,7 @@ public class FileManager : MonoBehaviour
 		WWW www = new WWW(fileUrl);
 		yield return www;
 		
-		RijndaelManaged rij = GetDecryptor(_secretKey);
+		RijndaelManaged rij = GetCipher(_secretKey);
         ICryptoTransform decryptor = rij.CreateDecryptor();
 		if (func != null)
 		{
