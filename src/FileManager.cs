@@ -68,12 +68,9 @@ public class FileManager : MonoBehaviour
 	}
 	public static string GetStreamedFileURL(string fileName)
 	{
-		string currentPath = string.Empty;
 		// The name must start with a one-character marker ("@" in GetImageFileCoroutine), which
 		// Substring(1) drops. An empty name throws here.
-		currentPath = "jar:file://" + Application.dataPath + "!/assets/" + fileName.Substring(1);
-		
-		return currentPath;
+		return "jar:file://" + Application.dataPath + "!/assets/" + fileName.Substring(1);
 	}
     /// <summary>
     /// Same lookup order as GetFileUrl, but returns a file system path instead of a URL.
@@ -202,9 +199,7 @@ public class FileManager : MonoBehaviour
 	{
 		// A missing file passes a null path to LoadFromFile. Unlike the async variant, no
 		// "Content/" prefix is added.
-		AssetBundle bundle = AssetBundle.LoadFromFile(FileManager.GetFilePath(fileName));
-        
-        return bundle;
+		return AssetBundle.LoadFromFile(FileManager.GetFilePath(fileName));
     }
 
 	public void GetImageFileAsync(string fileName, ContentRecievedDelegate<Texture2D> func)

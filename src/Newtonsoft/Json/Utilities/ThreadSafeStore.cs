@@ -37,8 +37,7 @@ namespace Newtonsoft.Json.Utilities
 			// The creator runs outside the lock, so it may run more than once for one key. If the
 			// key is already stored by then, the stored value is returned instead.
 			TValue value = this._creator(key);
-			object @lock = this._lock;
-			lock (@lock)
+			lock (this._lock)
 			{
 				if (this._store == null)
 				{
