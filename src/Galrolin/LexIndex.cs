@@ -84,20 +84,20 @@ namespace Galrolin
         {
 
             // The leading string is read only to move the stream past it; its value is not used.
-            string s = rd.ReadString();
+            rd.ReadString();
 
             //The score for each character
             for (int i = 0; i < 26; i++)
-                _points[i] = (int)rd.ReadInt32();
+                _points[i] = rd.ReadInt32();
 
             //Preload the "total occurences"
             _total = 0;
             for (int i = 0; i < 26; i++)
-                _total += _occurences[i] = (int)rd.ReadInt32();
+                _total += _occurences[i] = rd.ReadInt32();
 
             //The number of nodes and uuhh.. "equalities"
-            int numNodes = (int)rd.ReadInt32();
-            int numEq = (int)rd.ReadInt32();
+            int numNodes = rd.ReadInt32();
+            int numEq = rd.ReadInt32();
 
             //Allocate the nodes and the children-encoding handler.
             _nodes = new LexNode[numNodes];
@@ -106,8 +106,8 @@ namespace Galrolin
             _childrensList = new int[numNodes]; // Note that numNodes is the worst possible node-count
 
             //The number of words in the tree
-            int numwords = (int)rd.ReadInt32();
-            int scoresum = (int)rd.ReadInt32();
+            int numwords = rd.ReadInt32();
+            int scoresum = rd.ReadInt32();
 
 
             //alocate the words array
@@ -189,7 +189,7 @@ namespace Galrolin
             while (true)
             {
 
-                byte uc = (byte)rd.ReadByte();
+                byte uc = rd.ReadByte();
 
                 /**
                  * Byte layout :
@@ -282,7 +282,7 @@ namespace Galrolin
 
                 _nodes[node].parent = parent;
                 
-                _nodes[node].EncodeLetters((int)Math.Min(letterIdx, 5), displace, _readCharbuffer, _readIsWordbuffer);
+                _nodes[node].EncodeLetters(Math.Min(letterIdx, 5), displace, _readCharbuffer, _readIsWordbuffer);
                 letterIdx -= 5;
                 displace += 5;
                 parent = node;
@@ -455,7 +455,7 @@ namespace Galrolin
 
                 // A node holds up to five letters, so the rebuilt string can run past the word's
                 // end; it is cut where the letter scores reach the stored score.
-                res = TrimForScore(res, (int)_words[randomIdx].score);
+                res = TrimForScore(res, _words[randomIdx].score);
 
 
                 return res;
