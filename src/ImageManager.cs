@@ -102,9 +102,9 @@ public class ImageManager {
 				// The first requester's callback is queued like the rest, so it counts toward the
 				// starting reference count.
 				loadingImg.DelegatesToCall.Add(onImageLoaded);
-				FileManager.Instance.GetImageFileAsync(texName, delegate (string Content, Texture2D tex) {
+				FileManager.Instance.GetImageFileAsync(texName, delegate (string fileName, Texture2D tex) {
 					//create the loadedimage
-					loadingImg.OnImageLoadFinished(Content, tex);
+					loadingImg.OnImageLoadFinished(fileName, tex);
 				});
 			}
 			else {
