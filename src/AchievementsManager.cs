@@ -38,7 +38,7 @@ public class AchievementsManager : MonoBehaviour
 
     #region DATA_MANAGEMENT
 
-    IEnumerator LoadLocContentAsync()
+    IEnumerator LoadAchievementsAsync()
     {
         ResourceRequest request = Resources.LoadAsync<TextAsset>("Achievements");
 
@@ -74,7 +74,7 @@ public class AchievementsManager : MonoBehaviour
         _loadingComplete = loadingCallback;
         // Runs on the CallbackInvoker rather than on this component, so the load does not depend
         // on this object's own coroutine host.
-        CallbackInvoker.Instance.StartCoroutine(LoadLocContentAsync());
+        CallbackInvoker.Instance.StartCoroutine(LoadAchievementsAsync());
     }
 
     void LoadAchievementsDefinition(string achievementsData)
