@@ -40,13 +40,13 @@ public class AndroidNativeProxy : MonoBehaviour
 
             AndroidJavaClass context = new AndroidJavaClass("android.content.Context");
             string service = context.GetStatic<string>("TELEPHONY_SERVICE");
-            AndroidJavaObject getService = player_activity.Call<AndroidJavaObject>("getSystemService", service);
+            AndroidJavaObject telephonyManager = player_activity.Call<AndroidJavaObject>("getSystemService", service);
 
             bool deviceHasNoIMEI = false;
             try
             {
                 // This call can return null on some devices (might disappear after restart)
-                id = getService.Call<string>("getDeviceId");
+                id = telephonyManager.Call<string>("getDeviceId");
             }
             catch (Exception)
             {
@@ -69,9 +69,9 @@ public class AndroidNativeProxy : MonoBehaviour
                 // result.
                 AndroidJavaClass secure = new AndroidJavaClass("android.provider.Settings$Secure");
                 string android_ID = secure.GetStatic<string>("ANDROID_ID");
-                AndroidJavaObject androidId = player_activity.Call<AndroidJavaObject>("getContentResolver");
+                AndroidJavaObject contentResolver = player_activity.Call<AndroidJavaObject>("getContentResolver");
 
-                id = secure.CallStatic<string>("getString", androidId, android_ID);
+                id = secure.CallStatic<string>("getString", contentResolver, android_ID);
 
                 if (id == null)
                 {
