@@ -27,8 +27,8 @@ public static class HeapManager {
 			// hides objects from the next.
 			_fieldsCache.Clear();
 			_graphCheck.Clear();
-			foreach( var star in HeapRoots) {
-				var res = ScanObject(star.Key, star.Value, obj);
+			foreach( var root in HeapRoots) {
+				var res = ScanObject(root.Key, root.Value, obj);
 				_fieldsCache.Clear();
 				_graphCheck.Clear();
 				if (res != null) {
@@ -105,7 +105,6 @@ public static class HeapManager {
 	}
 	
 	private static string ScanDict(string path, IDictionary dictionary, object objToFind) {
-		var toScan = new List<Dictionary<string,object>>();
 		foreach (var entryKey in dictionary.Keys) {
 			var entryObj = dictionary[entryKey];
 			var res = ScanObject(path+"["+entryKey.ToString()+"]", entryObj, objToFind);
@@ -117,7 +116,6 @@ public static class HeapManager {
 	}
 
 	private static string ScanList(string path, IEnumerable list, object objToFind) {
-		var toScan = new List<Dictionary<string,object>>();
 		var i = 0;
 		foreach (var entry in list) {
 			var res = ScanObject(path+"["+i.ToString()+"]", entry, objToFind);
