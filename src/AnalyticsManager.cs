@@ -26,7 +26,7 @@ public class AnalyticsManager
         {
             // The code gets the "ERROR # " prefix only on the Unity Analytics and Facebook side,
             // while GameAnalytics receives the raw code joined with the reason.
-            string gaCode = "ERROR # " + errCode;
+            string errorEventName = "ERROR # " + errCode;
             GameAnalytics.NewErrorEvent(severity, errCode + " : " + reason);
 
             Dictionary<string, object> data = new Dictionary<string, object>()
@@ -35,7 +35,7 @@ public class AnalyticsManager
                 {"errorCode", errCode},
                 {"reason", reason}
             };
-            TrackEvent(gaCode, data);
+            TrackEvent(errorEventName, data);
         }
         catch (Exception ex)
         {
