@@ -38,17 +38,17 @@ public class LocalRegistryManager
             {
                 JsonSerializer serializer = HypercubeUtils.GetSerializer();
                 var reader = new StringReader(text.text);
-                LocalConfigHolder localConfigList = serializer.Deserialize(reader, typeof(LocalConfigHolder)) as LocalConfigHolder;
-                if (localConfigList != null)
+                LocalConfigHolder localConfigHolder = serializer.Deserialize(reader, typeof(LocalConfigHolder)) as LocalConfigHolder;
+                if (localConfigHolder != null)
                 {
                     // Every platform other than iPhone, editor included, gets the Android config.
                     if (Application.platform == RuntimePlatform.IPhonePlayer)
                     {
-                        _registryData.Config = localConfigList.iOSConfig;
+                        _registryData.Config = localConfigHolder.iOSConfig;
                     }
                     else
                     {
-                        _registryData.Config = localConfigList.androidConfig;
+                        _registryData.Config = localConfigHolder.androidConfig;
                     }
                 }
                 else
@@ -58,9 +58,9 @@ public class LocalRegistryManager
                 }
                 // Offers sit at the top level of the bundled file and are shared by both
                 // platforms. They are copied into whichever config was picked.
-                if (localConfigList != null && _registryData.Config != null)
+                if (localConfigHolder != null && _registryData.Config != null)
                 {
-                    _registryData.Config.Offers = localConfigList.offers;
+                    _registryData.Config.Offers = localConfigHolder.offers;
                 }
             }
             else
