@@ -98,7 +98,7 @@ public class CharacterScript : MonoBehaviour
             bool found = replacements.TryGetValue(mat, out clone);
             if (!found)
             {
-                clone = (Material)Instantiate(mat);
+                clone = Instantiate(mat);
                 replacements[mat] = clone;
                 // The base colour is saved at cloning time so later tints multiply the original,
                 // not the previous tint.

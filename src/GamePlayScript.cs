@@ -126,7 +126,7 @@ public class GamePlayScript : MonoBehaviour
         GameObject prefab = Resources.Load<GameObject>(GameManager.Instance.GetCurrentSave().GameSave.SelectedCharacter);
         if (prefab != null)
         {
-            _character = Instantiate(prefab, Vector3.zero, Quaternion.identity, transform) as GameObject;
+            _character = Instantiate(prefab, Vector3.zero, Quaternion.identity, transform);
         }
         PlaceCharacter(0f);
     }

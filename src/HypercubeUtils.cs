@@ -108,7 +108,7 @@ public static class HypercubeUtils
 
     public static GameObject InstantiatePrefab(string resourcePath, Transform parent = null, Vector3 position = default(Vector3))
     {
-        GameObject go = GameObject.Instantiate(Resources.Load<GameObject>(resourcePath), parent) as GameObject;
+        GameObject go = GameObject.Instantiate(Resources.Load<GameObject>(resourcePath), parent);
         go.transform.localPosition = position;
         return go;
     }

@@ -36,7 +36,7 @@ public class ObjectPool
 
         for (int i = 0; i < prewarm; i++)
         {
-            GameObject go = GameObject.Instantiate(_template, PooledObjects.transform) as GameObject;
+            GameObject go = GameObject.Instantiate(_template, PooledObjects.transform);
             _objects.Enqueue(go);
             go.SetActive(false);
         }
@@ -73,7 +73,7 @@ public class ObjectPool
         {
             // An empty pool grows without limit; maximum only limits how many idle objects are
             // kept on release.
-            go = GameObject.Instantiate(_template, PooledObjects.transform) as GameObject;
+            go = GameObject.Instantiate(_template, PooledObjects.transform);
             Debug.LogWarning("Pool " + go.name + " enlarged");
         }
 
