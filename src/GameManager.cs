@@ -81,7 +81,7 @@ public class GameManager : MonoBehaviour
         TutorialModeIsOn = !GetCurrentSave().GameSave.WasTutorialPlayed;
         // The loading screen shows a title that the home menu keeps on its first display.
         HomeMenuController.SetFakeTitle(MenuController.FakeTitleTextLoadingScreen);
-        LocalizationManager.Instance.LoadLocalization(new CallbackInvoker.EventCallback(OnLocalizationLoaded));
+        LocalizationManager.Instance.LoadLocalization(OnLocalizationLoaded);
     }
 
     private void OnLocalizationLoaded(object param)

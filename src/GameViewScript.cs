@@ -131,7 +131,7 @@ public class GameViewScript : MonoBehaviour
         else
         {
             // Without a continue offer, EndGame runs after a 1 second delay.
-            CallbackInvoker.Instance.InvokeCallback(new CallbackInvoker.EventCallback(EndGame), null, 1f);
+            CallbackInvoker.Instance.InvokeCallback(EndGame, null, 1f);
         }
 	}
 
