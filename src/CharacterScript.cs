@@ -95,8 +95,7 @@ public class CharacterScript : MonoBehaviour
         {
             var mat = rend.sharedMaterial;
             Material clone;
-            bool found = replacements.TryGetValue(mat, out clone);
-            if (!found)
+            if (!replacements.TryGetValue(mat, out clone))
             {
                 clone = Instantiate(mat);
                 replacements[mat] = clone;
