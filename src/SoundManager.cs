@@ -197,11 +197,11 @@ public class SoundManager
             if (fadeOut > 0)
             {
                 // Captured because _musicChannel is cleared below before the fade completes.
-                AudioSource tmpClip = _musicChannel;
+                AudioSource oldChannel = _musicChannel;
                 _musicChannel.DOFade(0f, fadeOut).OnComplete(
                     delegate ()
                     {
-                        ReleaseMusic(tmpClip);
+                        ReleaseMusic(oldChannel);
                     }
                 );
             }
