@@ -38,8 +38,7 @@ public class CharacterScript : MonoBehaviour
             {
                 // A fresh map each time means a source material shared by several renderers is
                 // cloned once and the clone shared.
-                var replacements = new Dictionary<Material, Material>();
-                CloneMaterials(replacements);
+                CloneMaterials(new Dictionary<Material, Material>());
                 _materialCloned = true;
             }            
             _color = value;
@@ -71,8 +70,7 @@ public class CharacterScript : MonoBehaviour
         {
             if (!_materialCloned)
             {
-                var replacements = new Dictionary<Material, Material>();
-                CloneMaterials(replacements);
+                CloneMaterials(new Dictionary<Material, Material>());
                 _materialCloned = true;
             }
             _boost = value;
