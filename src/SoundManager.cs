@@ -533,11 +533,10 @@ public class SoundManager
             {
                 if (soundChannel != null)
                 {
-                    AudioSource tmp = soundChannel;
                     DOVirtual.DelayedCall(length, delegate ()
                     {
-                        ReleaseAudioSource(tmp);
-                    }).SetTarget(tmp);
+                        ReleaseAudioSource(soundChannel);
+                    }).SetTarget(soundChannel);
                 }
             }
         }
