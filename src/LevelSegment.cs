@@ -58,8 +58,8 @@ public class LevelSegment
         {
             // The first two blocks and the last are kept walkable so the player has ground on
             // entering and leaving the segment; block 0 is never stairs.
-            bool startendOrNoDanger = i <= 1 || i == len - 1;
-            if (startendOrNoDanger)
+            bool startOrEnd = i <= 1 || i == len - 1;
+            if (startOrEnd)
             {
                 holeSize = 0;
                 if (UnityEngine.Random.value < 0.2f && i != 0)
