@@ -36,8 +36,8 @@ public class AnimateDigits : MonoBehaviour
             // its prior y.
             digitTransform.anchoredPosition = new Vector2(digitPosition.x, -50);
             _tweenSeq.Insert(delay, img.DOFade(1, 0.1f));
-            _tweenSeq.Insert(delay, (digit.transform as RectTransform).DOAnchorPos(new Vector2(digitPosition.x, 0), 0.3f).SetEase(Ease.OutBack));
+            _tweenSeq.Insert(delay, digitTransform.DOAnchorPos(new Vector2(digitPosition.x, 0), 0.3f).SetEase(Ease.OutBack));
         }
-        _tweenSeq.Play<Sequence>();
+        _tweenSeq.Play();
     }
 }

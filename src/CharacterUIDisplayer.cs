@@ -23,7 +23,7 @@ public class CharacterUIDisplayer : MonoBehaviour
 		if (prefabCharacter == null)
 			return;
 
-		_character = Instantiate (prefabCharacter, Vector3.zero, Quaternion.identity, CharacterRoot.transform) as GameObject;
+		_character = Instantiate (prefabCharacter, Vector3.zero, Quaternion.identity, CharacterRoot.transform);
 		// The model is moved to the canvas camera layer so the UI camera draws it.
 		HypercubeUtils.SetLayerOfGo ("Canvas Camera", _character.transform, true);
 		_characterAnimator = _character.GetComponent<Animator> ();

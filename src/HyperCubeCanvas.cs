@@ -290,7 +290,7 @@ public class HyperCubeCanvas : MonoBehaviour
 
 		// Width is fixed at 690 units and height keeps the texture's aspect ratio; a 1380x920
 		// image gives 690 * (920 / 1380) = 460.
-		float finalHeight = 690.0f * ((float)img.height / (float)img.width);
+		float finalHeight = 690.0f * ((float)img.height / img.width);
 		RectTransform parentRT = this.CrossPromoPopup.transform.parent as RectTransform;
 		// The half-size is applied as negative offsetMin and positive offsetMax, which centres a
 		// 690x460 box on the anchors only when both anchors sit at the same point.

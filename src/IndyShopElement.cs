@@ -58,7 +58,7 @@ public class IndyShopElement : MonoBehaviour
                 return false;
             }
         
-            _character = Instantiate(characterPrefeb, Vector3.zero, Quaternion.identity,CharacterRoot) as GameObject;
+            _character = Instantiate(characterPrefeb, Vector3.zero, Quaternion.identity,CharacterRoot);
             _character.GetComponent<Animator>().Play("Indy_Stand",0);
             _character.transform.localPosition = Vector2.zero;
             _character.transform.localRotation=Quaternion.identity;

@@ -44,7 +44,7 @@ public class UIParticles : MonoBehaviour
 				// New particles cycle through the prefabs; the index is advanced before use, so
 				// the first one created uses index 1 modulo the array length.
 				instanciateIdx = (instanciateIdx + 1) % ParticleObjects.Length;
-				go = Instantiate(ParticleObjects[instanciateIdx]) as GameObject;
+				go = Instantiate(ParticleObjects[instanciateIdx]);
 				go.transform.SetParent(transform);
 			}
 			else
