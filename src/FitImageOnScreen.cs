@@ -1,12 +1,9 @@
 using UnityEngine;
-using UnityEngine.UI;
 
 public class FitImageOnScreen : MonoBehaviour {
 
     void Awake()
     {
-        var img = GetComponent<Image>();
-
         var baseScale = (transform as RectTransform).localScale;
         float screenRatio = (float)Screen.width / Screen.height;
         // Relative to a 9:16 design, 1080x1920 keeps the scale at 1, and 1200x1600 (0.75) gives

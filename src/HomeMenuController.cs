@@ -32,7 +32,6 @@ public class HomeMenuController : MonoBehaviour
                 , b => { GameManager.Instance.StartaNewGame();});
         }
     }
-    static HyperCubePlatform.AdDisplayCallback jd;
 
     public void GoToCatGatcha()
     {

@@ -140,11 +140,10 @@ public class HyperCubeCanvas : MonoBehaviour
 			_crossPromoTexture = null;
 			_crossPromoCallback = null;
 
-			ImageManager.ImageLoadFinishedHandler finishedCB = new ImageManager.ImageLoadFinishedHandler(ContentRecievedDelegate);
 			// "(LANG)" in the image URL is replaced by the current language suffix before the
 			// request. The texture is set only when ContentRecievedDelegate runs, so
 			// IsCrossPromoAvailible stays false until then.
-			ImageManager.Instance.GetTexture(imageUrl.Replace ("(LANG)", LocalizationManager.Instance.LanguageCodeSuffix), finishedCB, false);
+			ImageManager.Instance.GetTexture(imageUrl.Replace ("(LANG)", LocalizationManager.Instance.LanguageCodeSuffix), ContentRecievedDelegate, false);
 		}
 	}
 

@@ -403,9 +403,7 @@ public class TutorialMask : MonoBehaviour
         SetPanelsActive(true);
         // Linear fade of all five panels at once through the PanelsColor setter.
         Tween tmpTween = DOTween.To(()=> PanelsColor, val => PanelsColor = val, colorEnd, duration).SetEase(Ease.Linear).SetDelay(delay).SetTarget(this);
-        // The flag is copied so the completion callback uses the value of this call.
-        bool tmpFadeCtrl = FadeOut;
-        tmpTween.OnComplete(()=> FadeOutComplete(tmpTween, tmpFadeCtrl));
+        tmpTween.OnComplete(()=> FadeOutComplete(tmpTween, FadeOut));
     }
 
     private void FadeOutComplete(Tween animation, bool doFadeOut)

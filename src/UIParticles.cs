@@ -88,10 +88,9 @@ public class UIParticles : MonoBehaviour
 			go.transform.DOScale(new Vector3(biggestScale, biggestScale, 1f), midLifeDelay);
 			go.transform.DOScale(new Vector3(0f, 0f, 1f), ParticleLife - midLifeDelay).SetDelay(midLifeDelay).SetEase(Ease.Linear);
 			
-			GameObject go_tmp = go;
 			// The rise is relative to the spawn point; on completion the particle is hidden and
 			// queued for reuse.
-			go.transform.DOLocalMove(new Vector3(0, ParticleRise, 0), ParticleLife).SetRelative().SetEase(RiseEaseType).OnComplete(() => OnParticleLifeComplete(go_tmp));
+			go.transform.DOLocalMove(new Vector3(0, ParticleRise, 0), ParticleLife).SetRelative().SetEase(RiseEaseType).OnComplete(() => OnParticleLifeComplete(go));
 		}
 	}
 	
