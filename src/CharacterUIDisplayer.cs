@@ -8,7 +8,7 @@ public class CharacterUIDisplayer : MonoBehaviour
 	private GameObject _character;
 	private Animator _characterAnimator;
 
-	public void Init(string chracterName){
+	public void Init(string characterName){
 		// The root is hidden while the model is rebuilt and shown again only on success; an
 		// unknown name leaves it hidden and empty.
 		CharacterRoot.SetActive(false);
@@ -18,7 +18,7 @@ public class CharacterUIDisplayer : MonoBehaviour
 			_character = null;
 		}
 
-		GameObject prefabCharacter = Resources.Load<GameObject> (chracterName);
+		GameObject prefabCharacter = Resources.Load<GameObject> (characterName);
 
 		if (prefabCharacter == null)
 			return;

@@ -26,7 +26,7 @@ public class ContinuePopup : MonoBehaviourPopup
         GameManager.Instance.OnCoinShopOpened -= OnCoinShopOpened;
     }
 
-    public void Init(bool canCoinBuy = false, bool canWatchAdd = false)
+    public void Init(bool canCoinBuy = false, bool canWatchAd = false)
     {
         var noAds = GameManager.Instance.AreAdsDisabled();
         var ss = new SpriteState();
@@ -35,7 +35,7 @@ public class ContinuePopup : MonoBehaviourPopup
             ss.pressedSprite = FreeSprtPressed;
             // With ads disabled the video button becomes a free continue, so it is shown whatever
             // the caller passed.
-            canWatchAdd = true;
+            canWatchAd = true;
             ContinueWAd.gameObject.GetComponent<Image>().sprite = FreeSprt;
         }
         else
@@ -45,21 +45,21 @@ public class ContinuePopup : MonoBehaviourPopup
         }
         ContinueWAd.spriteState = ss;
         // With no option available the round ends at once instead of showing an empty popup.
-        if(!canCoinBuy && !canWatchAdd)
+        if(!canCoinBuy && !canWatchAd)
         {
             CancelContinue();
             return;
         }
         coinsCost.Value = (long)LocalRegistryManager.GetLocalRegistry().Config.ContinueCost;
         ContinueWCoins.gameObject.SetActive(canCoinBuy);
-        ContinueWAd.gameObject.SetActive(canWatchAdd);
+        ContinueWAd.gameObject.SetActive(canWatchAd);
     }
 
     public void ContinueWithCoins()
     {
-        var currency = GameManager.Instance.SpendCurrency((long)LocalRegistryManager.GetLocalRegistry().Config.ContinueCost, "Continue", "Continue"); 
+        var spent = GameManager.Instance.SpendCurrency((long)LocalRegistryManager.GetLocalRegistry().Config.ContinueCost, "Continue", "Continue"); 
         // If spending fails, the popup stays open so another option can still be chosen.
-        if(currency)
+        if(spent)
         {
             gameObject.SetActive(false);
             GameManager.Instance.HandleContinueGame();

@@ -70,7 +70,7 @@ public class HomeMenuController : MonoBehaviour
     /// </summary>
     public static void SetFakeTitle(Text text, string defaultText = null)
     {
-        bool firstCheck = false;
+        bool titleKept = false;
         float maxSize = 178f, minSize = 89f;
         RectTransform rect = text.transform as RectTransform;
         Vector2 minBound = rect.offsetMin, maxBound = rect.offsetMax;
@@ -101,7 +101,7 @@ public class HomeMenuController : MonoBehaviour
                 continue;
             }
             // From here the current title is kept; the outer loop ends after this pass.
-            firstCheck = true;
+            titleKept = true;
             if (text.preferredHeight < minSize)
             {
                 // A title already shorter than 89 is left at the widest margin.
@@ -128,7 +128,7 @@ public class HomeMenuController : MonoBehaviour
             rect.offsetMin = minBound;
             rect.offsetMax = maxBound;
         }
-        while (!firstCheck);
+        while (!titleKept);
     }
 
 	void OnDisable()

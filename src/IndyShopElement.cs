@@ -23,8 +23,8 @@ public class IndyShopElement : MonoBehaviour
     {
         if (UpdateOnActivate)
         {
-            var settings = HyperCubeSaveManager.Instance.GameSaveContainer;
-            var game = settings.GameSave;
+            var save = HyperCubeSaveManager.Instance.GameSaveContainer;
+            var game = save.GameSave;
             if (_selectedCharacter != game.SelectedCharacter)
             {
                 Init(game.SelectedCharacter);
@@ -52,13 +52,13 @@ public class IndyShopElement : MonoBehaviour
             // The character id doubles as the Resources path of its prefab; when nothing loads,
             // false is returned and the old character is already destroyed, so the element is left
             // empty.
-            var characterPrefeb = Resources.Load<GameObject>(charID);
-            if (characterPrefeb==null)
+            var characterPrefab = Resources.Load<GameObject>(charID);
+            if (characterPrefab==null)
             {
                 return false;
             }
         
-            _character = Instantiate(characterPrefeb, Vector3.zero, Quaternion.identity,CharacterRoot);
+            _character = Instantiate(characterPrefab, Vector3.zero, Quaternion.identity,CharacterRoot);
             _character.GetComponent<Animator>().Play("Indy_Stand",0);
             _character.transform.localPosition = Vector2.zero;
             _character.transform.localRotation=Quaternion.identity;
@@ -70,9 +70,9 @@ public class IndyShopElement : MonoBehaviour
             // art never catches clicks meant for the shop controls.
             var images = new System.Collections.Generic.List<Image>();
             transform.GetComponentsInChildren(true,images);
-            foreach (var i in images)
+            foreach (var image in images)
             {
-                i.raycastTarget = false;
+                image.raycastTarget = false;
             }
 
             _characterScript.Boost = 1;

@@ -24,14 +24,14 @@ public class MessagePopup : MonoBehaviourPopup
     public void Init(string textLK, string mainBtnTextLK,
                      CallbackInvoker.EventCallback closeCallback = null, 
                      bool useActionButton = false,
-                     CallbackInvoker.EventCallback actionbCallback = null, 
+                     CallbackInvoker.EventCallback actionCallback = null, 
                      bool closeOnAction = true,
                      string actionButtonTextLocKey = "ok_button")
 	{
 		IsClosable = true;
 		// By default the action button also closes the popup.
 		_closeOnAction = closeOnAction;
-        _messagePopUpActionButtonCB = actionbCallback;
+        _messagePopUpActionButtonCB = actionCallback;
 		_messagePopUpCloseCB = closeCallback;
 
 		MainText.text = LocalizationManager.Instance.Localize(textLK);

@@ -56,9 +56,9 @@ public class ProgressBar : MonoBehaviour
             float newDentWidth = FullWidth / (64 * _numDents);
             DentsTransform.localScale = new Vector3(newDentWidth, 1, 1);
 
-            Vector3 newOffsetMaxDing = (DentsTransform as RectTransform).offsetMax;
-            newOffsetMaxDing.x = (DentsTransform as RectTransform).offsetMin.x + FullWidth / newDentWidth;
-            (DentsTransform as RectTransform).offsetMax = newOffsetMaxDing;
+            Vector3 newDentsOffsetMax = (DentsTransform as RectTransform).offsetMax;
+            newDentsOffsetMax.x = (DentsTransform as RectTransform).offsetMin.x + FullWidth / newDentWidth;
+            (DentsTransform as RectTransform).offsetMax = newDentsOffsetMax;
         }
 
     }

@@ -321,9 +321,9 @@ public class TutorialMask : MonoBehaviour
         FadeFromTo(start, end, fadeDuration, fadeOut, 0f);
     }
 
-    private void EnableHintText(bool p)
+    private void EnableHintText(bool enable)
     {
-        if (p)
+        if (enable)
         {
             // The inside hint wins; the floating hint shows only when the inside one is empty.
             if (!string.IsNullOrEmpty(_hintText.text))
@@ -397,13 +397,13 @@ public class TutorialMask : MonoBehaviour
     /// Fade out Tutorial panel
     /// </summary>
     /// <param name="duration">You know it already</param>
-    public void FadeFromTo(Color colorStart, Color colorEnd, float duration, bool FadeOut = false, float delay = 0)
+    public void FadeFromTo(Color colorStart, Color colorEnd, float duration, bool fadeOut = false, float delay = 0)
     {
         PanelsColor = colorStart;
         SetPanelsActive(true);
         // Linear fade of all five panels at once through the PanelsColor setter.
-        Tween tmpTween = DOTween.To(()=> PanelsColor, val => PanelsColor = val, colorEnd, duration).SetEase(Ease.Linear).SetDelay(delay).SetTarget(this);
-        tmpTween.OnComplete(()=> FadeOutComplete(tmpTween, FadeOut));
+        Tween fadeTween = DOTween.To(()=> PanelsColor, val => PanelsColor = val, colorEnd, duration).SetEase(Ease.Linear).SetDelay(delay).SetTarget(this);
+        fadeTween.OnComplete(()=> FadeOutComplete(fadeTween, fadeOut));
     }
 
     private void FadeOutComplete(Tween animation, bool doFadeOut)
@@ -471,12 +471,12 @@ public class TutorialMask : MonoBehaviour
         _rightPanel.gameObject.SetActive(active);
     }
 
-    public GameObject GetClickHand(int p)
+    public GameObject GetClickHand(int index)
     {
         if (_clickTutoGO.Count > 0)
         {
             // An index past the end returns the last hand, not an error.
-            return _clickTutoGO[Mathf.Min(_clickTutoGO.Count - 1, p)];
+            return _clickTutoGO[Mathf.Min(_clickTutoGO.Count - 1, index)];
         }
         else
         {

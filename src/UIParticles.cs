@@ -28,7 +28,7 @@ public class UIParticles : MonoBehaviour
 	/// Starting at the maximum makes the first frame with emission on spawn at once.
 	/// </summary>
 	private float               _lastSpawn = float.MaxValue;
-	private int                 instanciateIdx;
+	private int                 instantiateIdx;
 	
 	void Start()
 	{}
@@ -43,8 +43,8 @@ public class UIParticles : MonoBehaviour
 			{
 				// New particles cycle through the prefabs; the index is advanced before use, so
 				// the first one created uses index 1 modulo the array length.
-				instanciateIdx = (instanciateIdx + 1) % ParticleObjects.Length;
-				go = Instantiate(ParticleObjects[instanciateIdx]);
+				instantiateIdx = (instantiateIdx + 1) % ParticleObjects.Length;
+				go = Instantiate(ParticleObjects[instantiateIdx]);
 				go.transform.SetParent(transform);
 			}
 			else
