@@ -179,7 +179,7 @@ public class BitmapDigitDisplay : MonoBehaviour {
     private Sprite GetSpriteOfChar(char character)
     {
         if (char.IsDigit(character))
-            return Digits[character - 48];
+            return Digits[character - '0'];
 
         foreach (var specialchar in SpecialChars)
         {

@@ -50,14 +50,14 @@ public class ContinuePopup : MonoBehaviourPopup
             CancelContinue();
             return;
         }
-        coinsCost.Value = (long)LocalRegistryManager.GetLocalRegistry().Config.ContinueCost;
+        coinsCost.Value = LocalRegistryManager.GetLocalRegistry().Config.ContinueCost;
         ContinueWCoins.gameObject.SetActive(canCoinBuy);
         ContinueWAd.gameObject.SetActive(canWatchAd);
     }
 
     public void ContinueWithCoins()
     {
-        var spent = GameManager.Instance.SpendCurrency((long)LocalRegistryManager.GetLocalRegistry().Config.ContinueCost, "Continue", "Continue"); 
+        var spent = GameManager.Instance.SpendCurrency(LocalRegistryManager.GetLocalRegistry().Config.ContinueCost, "Continue", "Continue"); 
         // If spending fails, the popup stays open so another option can still be chosen.
         if(spent)
         {
