@@ -6,10 +6,6 @@ using UnityEngine.UI;
 /// </summary>
 public class UpdatePopup : MonoBehaviourPopup
 {
-    /// <summary>
-    /// Clearing listeners first stops repeated Init calls from stacking handlers, so a single click
-    /// never runs the close callback twice.
-    /// </summary>
     public Button CloseButton;
     public Button Actionbutton;
     public Text UpdateText;
@@ -30,6 +26,8 @@ public class UpdatePopup : MonoBehaviourPopup
 
         UpdateText.text = LocalizationManager.Instance.Localize("need_client_update_body");
 
+        // Clearing listeners first stops repeated Init calls from stacking handlers, so a single click
+        // never runs the close callback twice.
         CloseButton.onClick.RemoveAllListeners();
         if (!forceUpdate)
         {
