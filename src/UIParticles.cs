@@ -28,7 +28,7 @@ public class UIParticles : MonoBehaviour
 	/// Starting at the maximum makes the first frame with emission on spawn at once.
 	/// </summary>
 	private float               _lastSpawn = float.MaxValue;
-	private int                 instanciateIdx;
+	private int                 instantiateIdx;
 	
 	void Start()
 	{}
@@ -43,8 +43,8 @@ public class UIParticles : MonoBehaviour
 			{
 				// New particles cycle through the prefabs; the index is advanced before use, so
 				// the first one created uses index 1 modulo the array length.
-				instanciateIdx = (instanciateIdx + 1) % ParticleObjects.Length;
-				go = Instantiate(ParticleObjects[instanciateIdx]) as GameObject;
+				instantiateIdx = (instantiateIdx + 1) % ParticleObjects.Length;
+				go = Instantiate(ParticleObjects[instantiateIdx]);
 				go.transform.SetParent(transform);
 			}
 			else
@@ -88,10 +88,9 @@ public class UIParticles : MonoBehaviour
 			go.transform.DOScale(new Vector3(biggestScale, biggestScale, 1f), midLifeDelay);
 			go.transform.DOScale(new Vector3(0f, 0f, 1f), ParticleLife - midLifeDelay).SetDelay(midLifeDelay).SetEase(Ease.Linear);
 			
-			GameObject go_tmp = go;
 			// The rise is relative to the spawn point; on completion the particle is hidden and
 			// queued for reuse.
-			go.transform.DOLocalMove(new Vector3(0, ParticleRise, 0), ParticleLife).SetRelative().SetEase(RiseEaseType).OnComplete(() => OnParticleLifeComplete(go_tmp));
+			go.transform.DOLocalMove(new Vector3(0, ParticleRise, 0), ParticleLife).SetRelative().SetEase(RiseEaseType).OnComplete(() => OnParticleLifeComplete(go));
 		}
 	}
 	
