@@ -6,7 +6,7 @@ namespace Game.Tests.Slips
 {
     public class AdsMediationManagerTests
     {
-        // P1: a rewarded video asked for while an interstitial is up still shows, with its placement, after the
+        // A rewarded video asked for while an interstitial is up still shows, with its placement, after the
         // interstitial closes.
         [Fact]
         public void PendingVideoKeepsItsPlacementWhenAnInterstitialCloses()

@@ -6,7 +6,7 @@ namespace Game.Tests.Slips
 {
     public class BestFitStaticFontTests
     {
-        // P15: in a 100x40 box the search also tries the upper size of its last two, so 9 is picked where 9 fits and
+        // In a 100x40 box the search also tries the upper size of its last two, so 9 is picked where 9 fits and
         // 10 does not (21 letters are 94.5 wide at 9; 66 letters wrap to 3 lines at 9, 4 at 10). The fallback wraps
         // 66 letters, too wide on one line even at 8, and fits them by height from the maximum again.
         [Theory]

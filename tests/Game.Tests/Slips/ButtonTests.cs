@@ -6,7 +6,7 @@ namespace Game.Tests.Slips
 {
     public class ButtonTests
     {
-        // P27: a press scales x and y down and leaves z at 1.
+        // A press scales x and y down and leaves z at 1.
         [Fact]
         public void ButtonBehaviourPressKeepsZScale()
         {
@@ -23,7 +23,7 @@ namespace Game.Tests.Slips
             Assert.Equal(1f, go.transform.localScale.z, 3);
         }
 
-        // P27: the same for ButtonFXScript with its default effect (ScaleDown) and press scale.
+        // The same for ButtonFXScript with its default effect (ScaleDown) and press scale.
         [Fact]
         public void ButtonFXScriptPressKeepsZScale()
         {
@@ -39,7 +39,7 @@ namespace Game.Tests.Slips
             Assert.Equal(1f, go.transform.localScale.z, 3);
         }
 
-        // P28: with AllowGreying off, disabling the button greys none of its images.
+        // With AllowGreying off, disabling the button greys none of its images.
         [Fact]
         public void NoGreyingWhenGreyingIsNotAllowed()
         {
@@ -57,7 +57,7 @@ namespace Game.Tests.Slips
             Assert.NotSame(grey, icon.material);
         }
 
-        // P28: greying walks TargetGO's tree.
+        // Greying walks TargetGO's tree.
         [Fact]
         public void GreyingActsOnTargetGOTree()
         {

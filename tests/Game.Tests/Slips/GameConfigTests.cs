@@ -5,7 +5,7 @@ namespace Game.Tests.Slips
 {
     public class GameConfigTests
     {
-        // P4: the draw starts from MinPeriodicRewardValue, so after the step-up the reward is never the bare minimum.
+        // The draw starts from MinPeriodicRewardValue, so after the step-up the reward is never the bare minimum.
         [Fact]
         public void PeriodicRewardDrawStartsAtTheMinimumReward()
         {

@@ -6,7 +6,7 @@ namespace Game.Tests.Slips
 {
     public class HyperCubeCanvasTests
     {
-        // P6: a second InitCrossPromo with the same URLs keeps the loaded promo and the close callback of the one shown.
+        // A second InitCrossPromo with the same URLs keeps the loaded promo and the close callback of the one shown.
         [Fact]
         public void SecondInitWithTheSameUrlsKeepsThePromo()
         {

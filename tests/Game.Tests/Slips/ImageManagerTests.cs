@@ -39,7 +39,7 @@ namespace Game.Tests.Slips
             Load("nocb.png");
         }
 
-        // P24: after DumpContent the least recently used image is still the one evicted.
+        // After DumpContent the least recently used image is still the one evicted.
         [Fact]
         public void EvictionStaysLeastRecentlyUsedAfterDumpContent()
         {

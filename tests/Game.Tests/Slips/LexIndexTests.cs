@@ -59,7 +59,7 @@ namespace Game.Tests.Slips
             return points;
         }
 
-        // P20: a 7-letter run is split into nodes of 5 and 2; the word ending on its 7th letter is rebuilt whole.
+        // A 7-letter run is split into nodes of 5 and 2; the word ending on its 7th letter is rebuilt whole.
         [Fact]
         public void WordFromARunOfTwoNodesIsRebuilt()
         {
@@ -71,7 +71,7 @@ namespace Game.Tests.Slips
             Assert.Equal("BCDEFGZ", lexicon.RandomWordFromScore());
         }
 
-        // P21: with words scored 1, 2, 3 the top word can be picked.
+        // With words scored 1, 2, 3 the top word can be picked.
         [Fact]
         public void HighestScoringWordIsFound()
         {
@@ -83,7 +83,7 @@ namespace Game.Tests.Slips
             Assert.Equal("D", lexicon.RandomWordFromScore(3, 3));
         }
 
-        // P21: with words scored 1, 2 an exact match on the last score is found. 11: the file gives their score sum
+        // With words scored 1, 2 an exact match on the last score is found. The file gives their score sum
         // (3) beside their count (2); the word list holds the count, so the top word still bounds the search.
         [Fact]
         public void ExactMatchOnTheLastScoreIsFound()
@@ -109,7 +109,7 @@ namespace Game.Tests.Slips
             Assert.Equal("B", lexicon.RandomWordFromScore(1, 1));
         }
 
-        // 24: no word has the mandatory score, so that pick is skipped and the next one still gives its letters.
+        // No word has the mandatory score, so that pick is skipped and the next one still gives its letters.
         [Fact]
         public void MandatoryScoreWithNoWordIsSkipped()
         {

@@ -5,7 +5,7 @@ namespace Game.Tests.Slips
 {
     public class LocalizationManagerTests
     {
-        // 5: the first reference's text is shorter than "$slip_name", and the second reference still gets its argument.
+        // The first reference's text is shorter than "$slip_name", and the second reference still gets its argument.
         [Fact]
         public void SecondReferenceAfterALengthChangeGetsItsArguments()
         {

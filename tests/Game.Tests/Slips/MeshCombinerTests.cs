@@ -6,7 +6,7 @@ namespace Game.Tests.Slips
 {
     public class MeshCombinerTests
     {
-        // P17: under a turned and scaled root the merged mesh stays where its parts were.
+        // Under a turned and scaled root the merged mesh stays where its parts were.
         [Fact]
         public void MergedMeshKeepsItsWorldPlace()
         {

@@ -5,7 +5,7 @@ namespace Game.Tests.Slips
 {
     public class NativeFeaturesManagerTests
     {
-        // P42: only the old Indonesian code "in" becomes "id"; a region-tagged code keeps its language.
+        // Only the old Indonesian code "in" becomes "id"; a region-tagged code keeps its language.
         [Fact]
         public void OnlyTheIndonesianCodeBecomesId()
         {

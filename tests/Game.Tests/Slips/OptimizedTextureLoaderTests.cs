@@ -6,7 +6,7 @@ namespace Game.Tests.Slips
 {
     public class OptimizedTextureLoaderTests
     {
-        // P36: a sprite cut from a texture loaded at half size keeps its pivot at the centre of its new rect.
+        // A sprite cut from a texture loaded at half size keeps its pivot at the centre of its new rect.
         [Fact]
         public void ReloadedSpriteKeepsItsPivot()
         {

@@ -5,7 +5,7 @@ namespace Game.Tests.Slips
 {
     public class RawTexture2DTests
     {
-        // P29: the texture is decoded from RawImageData on use, so its size is the PNG's.
+        // The texture is decoded from RawImageData on use, so its size is the PNG's.
         [Fact]
         public void SizeComesFromTheRawPngData()
         {

@@ -6,7 +6,7 @@ namespace Game.Tests.Slips
 {
     public class SecureValueConverterTests
     {
-        // 8: a plain JSON number, read as a long, loads into an int holder.
+        // A plain JSON number, read as a long, loads into an int holder.
         [Fact]
         public void IntHolderLoadsFromAJsonNumber()
         {

@@ -5,7 +5,7 @@ namespace Game.Tests.Slips
 {
     public class SecureValueTests
     {
-        // 25: a holder left null (a mission objective not set yet) compares with null without reading its value.
+        // A holder left null (a mission objective not set yet) compares with null without reading its value.
         [Fact]
         public void NullHolderComparesWithNull()
         {
